@@ -5,9 +5,6 @@ internal static class ApplicationConfiguration {
         System.Windows.Forms.Application.EnableVisualStyles();
         // Passing false makes controls draw text with GDI TextRenderer instead of GDI+ by default.
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-        // SystemAware scales once to the primary monitor's DPI at startup. On a monitor with a
-        // different DPI the window is stretched as a bitmap, not redrawn.
-        System.Windows.Forms.Application.SetHighDpiMode(System.Windows.Forms.HighDpiMode.SystemAware);
     }
 }
 namespace Privetec.ZenneRel.Gui.BackupRestore
