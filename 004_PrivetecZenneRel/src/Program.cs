@@ -279,14 +279,14 @@ public class Program
         // naming policy is set. Renaming a property therefore changes the file format.
         var config = new
         {
-            node = new { name = Environment.MachineName.ToLowerInvariant(), apiPort = 7001 },
-            database = new { connectionString = finalConnectionString, providerType = dbType },
-            pki = new { mode = pkiMode, caCertPath, intermediateThumbprint = caThumbprint, certBasePath },
+            node = new { nodeName = Environment.MachineName.ToLowerInvariant(), grpcPortBase = 7001 },
+            database = new { globalConnectionString = finalConnectionString, dbType },
+            pki = new { pkiMode, caCertPath, intermediateThumbprint = caThumbprint, serviceCertBasePath = certBasePath },
             session = new { timeoutMinutes = 60, cookieName = "zennerel" },
             rateLimit = new { enabled = false, redisConnection = "localhost:6379" },
-            license = new { serverEndpoint = "https://lvs.privetec.net/v1/validate", timeoutSeconds = 7, offlineMode = false },
-            logging = new { providerType = "auto", minimumLevel = "Information", structured = true },
-            admin = new { username = adminUser, displayName = adminDisplay, email = adminEmail, passwordHash },
+            lvs = new { hostedEndpoint = "https://lvs.privetec.net/v1/validate", timeoutSeconds = 7, offlineMode = false },
+            logging = new { providerType = "auto", minLevel = "Information", structured = true },
+            setup = new { adminUsername = adminUser, adminDisplayName = adminDisplay, adminEmail, adminPasswordHash = passwordHash },
         };
 
         var json = JsonSerializer.Serialize(config, new JsonSerializerOptions { WriteIndented = true });
