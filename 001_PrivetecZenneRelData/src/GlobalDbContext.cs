@@ -32,6 +32,8 @@ public class GlobalDbContext : DbContext
         // snake_case column name.
         foreach (var entity in modelBuilder.Model.GetEntityTypes())
         {
+            // Tables too, so the given SQL (sys_tenants, sys_schema_migrations …) and EF meet.
+            entity.SetTableName(ToSnakeCase(entity.GetTableName()!));
             foreach (var property in entity.GetProperties())
             {
                 property.SetColumnName(ToSnakeCase(property.Name));

@@ -6,7 +6,7 @@ namespace Privetec.ZenneRel.Data;
 
 /// <summary>
 /// Per-tenant EF Core context.
-/// Instantiated per-request by ITenantDbContextFactory — never as a shared
+/// Instantiated per-request by TenantDbContextFactory — never as a shared
 /// DI singleton. Holds the identifier of the tenant it is scoped to.
 ///
 /// Cross-tenant safety: never include TenantId as a query filter here.
@@ -106,9 +106,14 @@ public class TenantDbContext : DbContext
         // so the snake_case pass below sees the finished model.
         base.OnModelCreating(modelBuilder);
         modelBuilder.ApplyConfigurationsFromAssembly(typeof(TenantDbContext).Assembly);
-        // Apply snake_case column naming to all entities
+        // MigrationEngine tracks tenant migrations in schema_migrations.
+        modelBuilder.Entity<TenantSchemaMigration>().ToTable("schema_migrations");
+        // RecordingId is the key of the Recording navigation (EF would otherwise add a shadow column).
+        modelBuilder.Entity<AccessSession>().HasOne(s => s.Recording).WithMany().HasForeignKey(s => s.RecordingId);
+        // Apply snake_case table and column naming to all entities
         foreach (var entity in modelBuilder.Model.GetEntityTypes())
         {
+            entity.SetTableName(ToSnakeCase(entity.GetTableName()!));
             foreach (var property in entity.GetProperties())
             {
                 // This overwrites any column name set by those configurations; every mapped

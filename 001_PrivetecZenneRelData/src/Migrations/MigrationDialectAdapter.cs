@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+
 namespace Privetec.ZenneRel.Data.Migrations;
 
 /// <summary>
@@ -46,19 +48,20 @@ public static class MigrationDialectAdapter
         // Order matters: NVARCHAR(MAX) must be replaced before the generic NVARCHAR( rule,
         // otherwise it would become VARCHAR(MAX); DATETIME2(3) must precede bare DATETIME2 so the
         // precision is kept.
-        return sql
+        // NTEXT and TIMESTAMP_UTC are matched as whole words, so identifiers such as context_json
+        // and signed_timestamp_utc keep their names.
+        return Regex.Replace(Regex.Replace(sql, @"\bNTEXT\b", "TEXT", RegexOptions.IgnoreCase),
+                @"\bTIMESTAMP_UTC\b", "TIMESTAMP WITH TIME ZONE", RegexOptions.IgnoreCase)
             // Type translations
             .Replace("UNIQUEIDENTIFIER", "UUID", StringComparison.OrdinalIgnoreCase)
             .Replace("NVARCHAR(MAX)", "TEXT", StringComparison.OrdinalIgnoreCase)
             .Replace("NVARCHAR(", "VARCHAR(", StringComparison.OrdinalIgnoreCase)
-            .Replace("NTEXT", "TEXT", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT ", "BOOLEAN ", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT,", "BOOLEAN,", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT)", "BOOLEAN)", StringComparison.OrdinalIgnoreCase)
             .Replace("DATETIME2(3)", "TIMESTAMP(3) WITHOUT TIME ZONE", StringComparison.OrdinalIgnoreCase)
             .Replace("DATETIME2", "TIMESTAMP WITHOUT TIME ZONE", StringComparison.OrdinalIgnoreCase)
             .Replace("ISJSON(", "pg_try_cast_to_jsonb(", StringComparison.OrdinalIgnoreCase)
-            .Replace("TIMESTAMP_UTC", "TIMESTAMP WITH TIME ZONE", StringComparison.OrdinalIgnoreCase)
             // Function translations
             .Replace("NEWID()", "gen_random_uuid()", StringComparison.OrdinalIgnoreCase)
             .Replace("GETUTCDATE()", "NOW() AT TIME ZONE 'UTC'", StringComparison.OrdinalIgnoreCase)
@@ -74,19 +77,18 @@ public static class MigrationDialectAdapter
     {
         // Same rule order and substring behaviour as the PostgreSQL path; UUID values are stored
         // as 36-character text.
-        return sql
+        return Regex.Replace(Regex.Replace(sql, @"\bNTEXT\b", "LONGTEXT", RegexOptions.IgnoreCase),
+                @"\bTIMESTAMP_UTC\b", "DATETIME(3)", RegexOptions.IgnoreCase)
             // Type translations
             .Replace("UNIQUEIDENTIFIER", "CHAR(36)", StringComparison.OrdinalIgnoreCase)
             .Replace("NVARCHAR(MAX)", "LONGTEXT", StringComparison.OrdinalIgnoreCase)
             .Replace("NVARCHAR(", "VARCHAR(", StringComparison.OrdinalIgnoreCase)
-            .Replace("NTEXT", "LONGTEXT", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT ", "TINYINT(1) ", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT,", "TINYINT(1),", StringComparison.OrdinalIgnoreCase)
             .Replace("BIT)", "TINYINT(1))", StringComparison.OrdinalIgnoreCase)
             .Replace("DATETIME2(3)", "DATETIME(3)", StringComparison.OrdinalIgnoreCase)
             .Replace("DATETIME2", "DATETIME", StringComparison.OrdinalIgnoreCase)
             .Replace("ISJSON(", "JSON_VALID(", StringComparison.OrdinalIgnoreCase)
-            .Replace("TIMESTAMP_UTC", "DATETIME(3)", StringComparison.OrdinalIgnoreCase)
             // Function translations
             .Replace("NEWID()", "UUID()", StringComparison.OrdinalIgnoreCase)
             .Replace("GETUTCDATE()", "UTC_TIMESTAMP(3)", StringComparison.OrdinalIgnoreCase)

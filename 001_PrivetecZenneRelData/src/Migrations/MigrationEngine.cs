@@ -22,7 +22,6 @@ using System.Data;
 using System.Diagnostics;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using Privetec.ZenneRel.Data.Entities.System;
 
 
 namespace Privetec.ZenneRel.Data.Migrations;
@@ -407,22 +406,21 @@ public sealed class MigrationEngine
     {
         var tableName   = GetTrackingTable(scope);
         var checksum    = MigrationDiscovery.ComputeChecksumUp(migration.UpSql);
-        // The timestamp is passed as an ISO-8601 UTC string with milliseconds, for example
-        // "2024-01-01T12:00:00.000Z" formatted as yyyy-MM-ddTHH:mm:ss.fffZ. It is reused as {4}
-        // for both applied_at and created_at.
-        var now         = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+        // The UTC timestamp is passed as a DateTime and reused as {4} for both applied_at and
+        // created_at; the id is generated here, so the statement is the same on every dialect.
+        var now         = DateTime.UtcNow;
 
-        // The literal string holding {0}..{6} is deliberately not interpolated, so these become
+        // The literal string holding {0}..{7} is deliberately not interpolated, so these become
         // command parameters; only {tableName} is interpolated.
         await context.Database.ExecuteSqlRawAsync(
             $"INSERT INTO {tableName} " +
             $"(id, migration_id, migration_version, description, checksum_up, " +
             $"applied_at, applied_by_version, execution_ms, created_at) " +
-            "VALUES (NEWID(), {0}, {1}, {2}, {3}, {4}, {5}, {6}, {4})",
+            "VALUES ({7}, {0}, {1}, {2}, {3}, {4}, {5}, {6}, {4})",
             new object[]
             {
                 migration.MigrationId, migration.Version, migration.Description,
-                checksum, now, _appVersion, elapsedMs
+                checksum, now, _appVersion, elapsedMs, Guid.NewGuid()
             },
             ct);
     }

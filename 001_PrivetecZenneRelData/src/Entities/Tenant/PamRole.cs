@@ -6,7 +6,6 @@
 // Layer   : L5 Data & Schema
 // =============================================================================
 
-using Privetec.ZenneRel.Data.Entities.System;
 
 namespace Privetec.ZenneRel.Data.Entities.Tenant;
 

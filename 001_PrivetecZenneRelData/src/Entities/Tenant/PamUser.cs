@@ -9,7 +9,6 @@
 // PII columns are marked [Encrypted].
 // =============================================================================
 
-using Privetec.ZenneRel.Data.Entities.System;
 
 namespace Privetec.ZenneRel.Data.Entities.Tenant;
 
