@@ -152,17 +152,17 @@ public sealed class AuditQueryRepository: IAuditQueryRepository
 
     // --------------------------------------------------------------- Helpers -
 
-    private static string CategoryToString(int value) => (Privetec.ZenneRel.Data.Entities.AuditCategory)value switch
+    private static string CategoryToString(int value) => (Privetec.ZenneRel.V1.AuditCategory)value switch
     {
-        Privetec.ZenneRel.Data.Entities.AuditCategory.AccessRequest        => "access_request",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.AccessGrant          => "access_grant",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.AccessRevoke         => "access_revoke",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.Approval             => "approval",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.ResourceManagement   => "resource_mgmt",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.UserManagement       => "user_mgmt",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.RoleChange           => "role_change",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.CredentialRotation   => "credential_rotation",
-        Privetec.ZenneRel.Data.Entities.AuditCategory.ModuleAction         => "module_action",
+        Privetec.ZenneRel.V1.AuditCategory.AccessRequest        => "access_request",
+        Privetec.ZenneRel.V1.AuditCategory.AccessGrant          => "access_grant",
+        Privetec.ZenneRel.V1.AuditCategory.AccessRevoke         => "access_revoke",
+        Privetec.ZenneRel.V1.AuditCategory.Approval             => "approval",
+        Privetec.ZenneRel.V1.AuditCategory.ResourceMgmt         => "resource_mgmt",
+        Privetec.ZenneRel.V1.AuditCategory.UserMgmt             => "user_mgmt",
+        Privetec.ZenneRel.V1.AuditCategory.RoleChange           => "role_change",
+        Privetec.ZenneRel.V1.AuditCategory.CredentialRotation   => "credential_rotation",
+        Privetec.ZenneRel.V1.AuditCategory.ModuleAction         => "module_action",
         _                                                    => "unspecified"
     };
 }

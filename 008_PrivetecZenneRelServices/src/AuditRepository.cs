@@ -1,7 +1,6 @@
 using Microsoft.EntityFrameworkCore;
 using Privetec.ZenneRel.Data;
 using Privetec.ZenneRel.Data.Entities.Tenant;
-using Privetec.ZenneRel.Infrastructure.Audit;
 
 namespace Privetec.ZenneRel.Services;
 

@@ -35,9 +35,9 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
     {
         var ct = context?.CancellationToken ?? CancellationToken.None;
         if (string.IsNullOrEmpty(request.TenantId))
-            return new WriteAuditEntryResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new WriteAuditEntryResponse { Status = ZenneRelStatus.InvalidRequest };
         if (string.IsNullOrEmpty(request.ActorDisplay))
-            return new WriteAuditEntryResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new WriteAuditEntryResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -66,12 +66,12 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                 UpdatedAt = DateTime.UtcNow
             };
             var id = await _writeRepo.AddAuditLogAsync(entry, request.TenantId, ct);
-            return new WriteAuditEntryResponse { Status = ZenneRelStatus.Success, EntryId = id.ToString() };
+            return new WriteAuditEntryResponse { Status = ZenneRelStatus.Ok, EntryId = id.ToString() };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "WriteAuditEntry failed (tenant {TenantId}).", request.TenantId);
-            return new WriteAuditEntryResponse { Status = ZenneRelStatus.Internal };
+            return new WriteAuditEntryResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -80,7 +80,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
     {
         var ct = context?.CancellationToken ?? CancellationToken.None;
         if (string.IsNullOrEmpty(request.TenantId))
-            return new WriteAuthEntryResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new WriteAuthEntryResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -99,12 +99,12 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                 UpdatedAt = DateTime.UtcNow
             };
             var id = await _writeRepo.AddAuthLogAsync(entry, request.TenantId, ct);
-            return new WriteAuthEntryResponse { Status = ZenneRelStatus.Success, EntryId = id.ToString() };
+            return new WriteAuthEntryResponse { Status = ZenneRelStatus.Ok, EntryId = id.ToString() };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "WriteAuthEntry failed (tenant {TenantId}).", request.TenantId);
-            return new WriteAuthEntryResponse { Status = ZenneRelStatus.Internal };
+            return new WriteAuthEntryResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -113,7 +113,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
     {
         var ct = context?.CancellationToken ?? CancellationToken.None;
         if (string.IsNullOrEmpty(request.TenantId))
-            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -138,12 +138,12 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                     "[SECURITY ALERT] Severity={Severity} EventType={EventType} Entity={EntityType}/{EntityId} Detail={Detail}",
                     entry.Severity, entry.EventType, entry.AffectedEntityType, entry.AffectedEntityId, entry.Detail);
             }
-            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.Success, EntryId = id.ToString() };
+            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.Ok, EntryId = id.ToString() };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "WriteSecurityEntry failed (tenant {TenantId}).", request.TenantId);
-            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.Internal };
+            return new WriteSecurityEntryResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -163,7 +163,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                 request.FilterActorId, request.FilterResourceId,
                 request.FromTime?.ToDateTime(), request.ToTime?.ToDateTime(),
                 pageSize, offset, ct);
-            var response = new QueryAuditLogResponse { Status = ZenneRelStatus.Success };
+            var response = new QueryAuditLogResponse { Status = ZenneRelStatus.Ok };
             response.Page = new PageResponse { TotalCount = total, NextPageToken = (offset + items.Count) < total ? (offset + items.Count).ToString() : string.Empty };
             response.Entries.AddRange(items.Select(ToAuditLogEntry));
             return response;
@@ -171,7 +171,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
         catch (Exception ex)
         {
             _logger.LogError(ex, "QueryAuditLog failed.");
-            return new QueryAuditLogResponse { Status = ZenneRelStatus.Internal };
+            return new QueryAuditLogResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -190,7 +190,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                 tenantId, request.FilterUserId, request.FilterIp,
                 request.FromTime?.ToDateTime(), request.ToTime?.ToDateTime(),
                 pageSize, offset, ct);
-            var response = new QueryAuthLogResponse { Status = ZenneRelStatus.Success };
+            var response = new QueryAuthLogResponse { Status = ZenneRelStatus.Ok };
             response.Page = new PageResponse { TotalCount = total, NextPageToken = (offset + items.Count) < total ? (offset + items.Count).ToString() : string.Empty };
             response.Entries.AddRange(items.Select(ToAuthLogEntry));
             return response;
@@ -198,7 +198,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
         catch (Exception ex)
         {
             _logger.LogError(ex, "QueryAuthLog failed.");
-            return new QueryAuthLogResponse { Status = ZenneRelStatus.Internal };
+            return new QueryAuthLogResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -217,7 +217,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
                 tenantId, SeverityToString(request.FilterSeverity),
                 request.FromTime?.ToDateTime(), request.ToTime?.ToDateTime(),
                 pageSize, offset, ct);
-            var response = new QuerySecurityLogResponse { Status = ZenneRelStatus.Success };
+            var response = new QuerySecurityLogResponse { Status = ZenneRelStatus.Ok };
             response.Page = new PageResponse { TotalCount = total, NextPageToken = (offset + items.Count) < total ? (offset + items.Count).ToString() : string.Empty };
             response.Entries.AddRange(items.Select(ToSecurityLogEntry));
             return response;
@@ -225,7 +225,7 @@ public sealed class AuditServiceImpl : AuditService.AuditServiceBase
         catch (Exception ex)
         {
             _logger.LogError(ex, "QuerySecurityLog failed.");
-            return new QuerySecurityLogResponse { Status = ZenneRelStatus.Internal };
+            return new QuerySecurityLogResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 

@@ -4,7 +4,6 @@ using System.Text.Json;
 using Microsoft.Extensions.Logging;
 using Privetec.ZenneRel.Data.Entities.Tenant;
 using Privetec.ZenneRel.Infrastructure.Configuration;
-using Privetec.ZenneRel.Infrastructure.Repositories;
 
 namespace Privetec.ZenneRel.Services;
 
@@ -251,7 +250,7 @@ public sealed class AuditWriter : IAuditWriter
         // Fire-and-forget: the caller does not wait for the outbox write, and any exception it
         // raises is not seen by the surrounding catch or logged here. The queued message can be
         // lost without trace if the enqueue fails.
-        _ = Task.Run(() => _outbox!.EnqueueAsync(msg, tenantId));
+        _ = Task.Run(() => _outbox!.EnqueueAsync(msg, tenantId, CancellationToken.None));
     }
 
     private static Guid DeriveNodeId(string nodeName)

@@ -73,7 +73,7 @@ public sealed class HealthServiceImpl(
             // service is probed on 50004.
             var port = config.Node.GrpcPortBase + offset;
             var (healthy, responseMs, detail) = await TcpProbeAsync(port, ct);
-            var status = healthy ? ServiceHealthStatus.Healthy : ServiceHealthStatus.Down;
+            var status = healthy ? ServiceHealthStatus.ServiceHealthHealthy : ServiceHealthStatus.ServiceHealthUnreachable;
             if (!healthy)
                 allHealthy = false;
 
@@ -195,7 +195,7 @@ public sealed class HealthServiceImpl(
         // A non-GUID id is reported as a validation error before any repository call.
         if (!Guid.TryParse(request.NodeId, out var nodeGuid))
         {
-            return new DecommissionNodeResponse { Status = ZenneRelStatus.ValidationError };
+            return new DecommissionNodeResponse { Status = ZenneRelStatus.InvalidRequest };
         }
 
         await repo.UpdateNodeStatusAsync(nodeGuid, "decommissioned", DateTime.UtcNow, ct);
@@ -214,7 +214,7 @@ public sealed class HealthServiceImpl(
 
         if (!Guid.TryParse(request.NodeId, out var nodeGuid))
         {
-            return new MaintenanceModeResponse { Status = ZenneRelStatus.ValidationError };
+            return new MaintenanceModeResponse { Status = ZenneRelStatus.InvalidRequest };
         }
 
         var newStatus = request.Enable ? "maintenance" : "active";

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.IdentityModel.Tokens;
 using Privetec.ZenneRel.Infrastructure.Security;
 using Privetec.ZenneRel.V1;
+using LicenseClaims = Privetec.ZenneRel.Infrastructure.Security.LicenseClaims;
 
 namespace Privetec.ZenneRel.Services;
 

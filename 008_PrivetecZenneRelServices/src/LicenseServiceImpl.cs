@@ -60,7 +60,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         {
             return new ImportLicenseResponse
             {
-                Status = ZenneRelStatus.InvalidArgument,
+                Status = ZenneRelStatus.InvalidRequest,
                 ErrorDetail = "token_raw is required",
             };
         }
@@ -77,7 +77,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
                 _logger.LogWarning("ImportLicense: invalid token -- {Message}", ex.Message);
                 return new ImportLicenseResponse
                 {
-                    Status = ZenneRelStatus.InvalidArgument,
+                    Status = ZenneRelStatus.InvalidRequest,
                     ErrorDetail = "invalid_token",
                 };
             }
@@ -151,7 +151,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         var ct = context?.CancellationToken ?? CancellationToken.None;
 
         if (string.IsNullOrEmpty(request.TenantId))
-            return new GetLicenseStateResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new GetLicenseStateResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -209,7 +209,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         var ct = context?.CancellationToken ?? CancellationToken.None;
 
         if (string.IsNullOrEmpty(request.TenantId) || string.IsNullOrEmpty(request.FeatureCode))
-            return new CheckFeaturePermittedResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new CheckFeaturePermittedResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -218,7 +218,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
             {
                 return new CheckFeaturePermittedResponse
                 {
-                    Status = ZenneRelStatus.FeatureNotLicensed,
+                    Status = ZenneRelStatus.LicenseInsufficient,
                     Permitted = false,
                     ErrorDetail = "no_active_license",
                 };
@@ -231,7 +231,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
             }
             catch (LicenseTokenException)
             {
-                return new CheckFeaturePermittedResponse { Status = ZenneRelStatus.FeatureNotLicensed, Permitted = false };
+                return new CheckFeaturePermittedResponse { Status = ZenneRelStatus.LicenseInsufficient, Permitted = false };
             }
 
             // §3.8 — on_hold blocks all operational features.
@@ -277,13 +277,13 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         var ct = context?.CancellationToken ?? CancellationToken.None;
 
         if (string.IsNullOrEmpty(request.TenantId))
-            return new CheckCapacityLimitsResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new CheckCapacityLimitsResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
             var entity = await _repo.GetActiveLicenseAsync(request.TenantId, ct);
             if (entity is null)
-                return new CheckCapacityLimitsResponse { Status = ZenneRelStatus.FeatureNotLicensed };
+                return new CheckCapacityLimitsResponse { Status = ZenneRelStatus.LicenseInsufficient };
 
             var maxCount = request.ResourceType.ToLowerInvariant() switch
             {
@@ -329,7 +329,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         var ct = context?.CancellationToken ?? CancellationToken.None;
 
         if (!Guid.TryParse(request.TenantId, out var tenantId))
-            return new PerformScheduledCheckinResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new PerformScheduledCheckinResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {
@@ -368,15 +368,14 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
             await _checkinRepo.CreateCheckinAsync(entity, ct);
 
             // §6.2 — audit failed check-in with resulting state.
-            if (stateAfter == LicenseState.WarningWeek2 || stateAfter == LicenseState.OnHold)
+            if (stateAfter == LicenseState.WarningW2 || stateAfter == LicenseState.OnHold)
             {
                 await _auditWriter.WriteSecurityAsync(
                     request.TenantId,
                     "LVS_CHECKIN_FAILURE",
                     stateAfter == LicenseState.OnHold ? "critical" : "warning",
                     $"LVS unreachable. State={LvsStateMachine.StateToString(stateAfter)}",
-                    details: null, sourceIp: null,
-                    blocked: stateAfter == LicenseState.OnHold,
+                    alertRequired: stateAfter == LicenseState.OnHold,
                     ct: ct);
             }
 
@@ -423,7 +422,7 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
         var ct = context?.CancellationToken ?? CancellationToken.None;
 
         if (!Guid.TryParse(request.TenantId, out var tenantId))
-            return new GetCheckinHistoryResponse { Status = ZenneRelStatus.InvalidArgument };
+            return new GetCheckinHistoryResponse { Status = ZenneRelStatus.InvalidRequest };
 
         try
         {

@@ -70,8 +70,8 @@ public static class LvsStateMachine
         var elapsed = (now - lastSuccessUtc.Value).TotalDays;
 
         if (elapsed <= W1ThresholdDays) return Privetec.ZenneRel.V1.LicenseState.Valid;
-        if (elapsed <= W2ThresholdDays) return Privetec.ZenneRel.V1.LicenseState.WarningWeek1;
-        if (elapsed <= HoldThresholdDays) return Privetec.ZenneRel.V1.LicenseState.WarningWeek2;
+        if (elapsed <= W2ThresholdDays) return Privetec.ZenneRel.V1.LicenseState.WarningW1;
+        if (elapsed <= HoldThresholdDays) return Privetec.ZenneRel.V1.LicenseState.WarningW2;
         return Privetec.ZenneRel.V1.LicenseState.OnHold;
     }
 
@@ -83,8 +83,8 @@ public static class LvsStateMachine
     public static string StateToString(Privetec.ZenneRel.V1.LicenseState state) => state switch
     {
         Privetec.ZenneRel.V1.LicenseState.Valid => "valid",
-        Privetec.ZenneRel.V1.LicenseState.WarningWeek1 => "warning_week1",
-        Privetec.ZenneRel.V1.LicenseState.WarningWeek2 => "warning_week2",
+        Privetec.ZenneRel.V1.LicenseState.WarningW1 => "warning_week1",
+        Privetec.ZenneRel.V1.LicenseState.WarningW2 => "warning_week2",
         Privetec.ZenneRel.V1.LicenseState.OnHold => "on_hold",
         Privetec.ZenneRel.V1.LicenseState.Expired => "expired",
         _ => "unspecified",
@@ -94,8 +94,8 @@ public static class LvsStateMachine
     public static Privetec.ZenneRel.V1.LicenseState StringToState(string s) => s switch
     {
         "valid" => Privetec.ZenneRel.V1.LicenseState.Valid,
-        "warning_week1" => Privetec.ZenneRel.V1.LicenseState.WarningWeek1,
-        "warning_week2" => Privetec.ZenneRel.V1.LicenseState.WarningWeek2,
+        "warning_week1" => Privetec.ZenneRel.V1.LicenseState.WarningW1,
+        "warning_week2" => Privetec.ZenneRel.V1.LicenseState.WarningW2,
         "on_hold" => Privetec.ZenneRel.V1.LicenseState.OnHold,
         "expired" => Privetec.ZenneRel.V1.LicenseState.Expired,
         _ => Privetec.ZenneRel.V1.LicenseState.Unspecified,

@@ -58,7 +58,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         {
             return new InstallModuleResponse
             {
-                Status = ZenneRelStatus.StatusValidation,
+                Status = ZenneRelStatus.InvalidRequest,
                 ErrorDetail = "rmod_package bytes are required"
             };
         }
@@ -76,7 +76,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
                 _logger.LogWarning("InstallModule: invalid package -- {Reasons}", string.Join("; ", result.FailureReasons));
                 return new InstallModuleResponse
                 {
-                    Status = ZenneRelStatus.StatusPerformerFailure,
+                    Status = ZenneRelStatus.ModuleError,
                     ErrorDetail = string.Join("; ", result.FailureReasons)
                 };
             }
@@ -87,7 +87,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             {
                 return new InstallModuleResponse
                 {
-                    Status = ZenneRelStatus.StatusAlreadyExists,
+                    Status = ZenneRelStatus.AlreadyExists,
                     ErrorDetail = $"Module '{manifest.ModuleId}' is already installed."
                 };
             }
@@ -147,14 +147,14 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             return new InstallModuleResponse
             {
-                Status = ZenneRelStatus.StatusOk,
+                Status = ZenneRelStatus.Ok,
                 Module = ToSummary(row)
             };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "InstallModule failed.");
-            return new InstallModuleResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new InstallModuleResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -181,12 +181,12 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
                 targetResourceId: request.ModuleId,
                 ct: ct);
 
-            return new UninstallModuleResponse { Status = ZenneRelStatus.StatusOk };
+            return new UninstallModuleResponse { Status = ZenneRelStatus.Ok };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "UninstallModule failed.");
-            return new UninstallModuleResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new UninstallModuleResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -199,12 +199,12 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         try
         {
             await _repo.SetEnabledAsync(request.ModuleId, true, tenantId, ct);
-            return new EnableModuleResponse { Status = ZenneRelStatus.StatusOk };
+            return new EnableModuleResponse { Status = ZenneRelStatus.Ok };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "EnableModule failed.");
-            return new EnableModuleResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new EnableModuleResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -218,12 +218,12 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         {
             await _processRegistry.StopAsync(tenantId, request.ModuleId, ct);
             await _repo.SetEnabledAsync(request.ModuleId, false, tenantId, ct);
-            return new DisableModuleResponse { Status = ZenneRelStatus.StatusOk };
+            return new DisableModuleResponse { Status = ZenneRelStatus.Ok };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "DisableModule failed.");
-            return new DisableModuleResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new DisableModuleResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -237,14 +237,14 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         {
             var row = await _repo.GetModuleAsync(request.ModuleId, tenantId, ct);
             if (row is null)
-                return new GetModuleResponse { Status = ZenneRelStatus.StatusNotFound };
+                return new GetModuleResponse { Status = ZenneRelStatus.NotFound };
 
-            return new GetModuleResponse { Status = ZenneRelStatus.StatusOk, Module = ToSummary(row) };
+            return new GetModuleResponse { Status = ZenneRelStatus.Ok, Module = ToSummary(row) };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "GetModule failed.");
-            return new GetModuleResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new GetModuleResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -261,14 +261,14 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             var rows = await _repo.ListModulesAsync(tenantId, pageSize, offset, ct);
 
-            var response = new ListModulesResponse { Status = ZenneRelStatus.StatusOk };
+            var response = new ListModulesResponse { Status = ZenneRelStatus.Ok };
             response.Modules.AddRange(rows.Select(ToSummary));
             return response;
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "ListModules failed.");
-            return new ListModulesResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new ListModulesResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -282,14 +282,14 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         {
             var process = _processRegistry.Get(tenantId, request.ModuleId);
             if (process is null)
-                return new CheckModuleHealthResponse { Status = ZenneRelStatus.StatusNotFound, HealthStatus = "not_running" };
+                return new CheckModuleHealthResponse { Status = ZenneRelStatus.NotFound, HealthStatus = "not_running" };
 
             var result = await process.CheckHealthAsync(ct);
             await _repo.UpdateHealthAsync(request.ModuleId, result.Status, tenantId, ct);
 
             return new CheckModuleHealthResponse
             {
-                Status = ZenneRelStatus.StatusOk,
+                Status = ZenneRelStatus.Ok,
                 HealthStatus = result.Status,
                 Detail = result.Detail
             };
@@ -297,7 +297,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         catch (Exception ex)
         {
             _logger.LogError(ex, "CheckModuleHealth failed.");
-            return new CheckModuleHealthResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new CheckModuleHealthResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -317,7 +317,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             {
                 return new ExecuteModuleOperationResponse
                 {
-                    Status = ZenneRelStatus.StatusNotFound,
+                    Status = ZenneRelStatus.NotFound,
                     ErrorDetail = $"Module '{request.ModuleId}' is not running."
                 };
             }
@@ -337,7 +337,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             return new ExecuteModuleOperationResponse
             {
-                Status = result.Success ? ZenneRelStatus.StatusOk : ZenneRelStatus.StatusPerformerFailure,
+                Status = result.Success ? ZenneRelStatus.Ok : ZenneRelStatus.ModuleError,
                 ActionSummary = result.ActionSummary,
                 OutputJson = result.OutputJson,
                 ErrorDetail = result.ErrorDetail,
@@ -349,7 +349,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             _logger.LogError(ex, "ExecuteModuleOperation failed for module {ModuleId}.", request.ModuleId);
             return new ExecuteModuleOperationResponse
             {
-                Status = ZenneRelStatus.StatusInternalError,
+                Status = ZenneRelStatus.InternalError,
                 ErrorDetail = ex.Message,
                 Retryable = true,
             };
@@ -377,12 +377,12 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             };
 
             await _repo.WriteLogAsync(log, request.TenantId, ct);
-            return new WriteModuleLogResponse { Status = ZenneRelStatus.StatusOk };
+            return new WriteModuleLogResponse { Status = ZenneRelStatus.Ok };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "WriteModuleLog failed.");
-            return new WriteModuleLogResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new WriteModuleLogResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -399,7 +399,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             return new GetModuleConfigResponse
             {
-                Status = ZenneRelStatus.StatusOk,
+                Status = ZenneRelStatus.Ok,
                 ConfigJson = configJson,
                 IsValid = config?.IsValid ?? false
             };
@@ -407,7 +407,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         catch (Exception ex)
         {
             _logger.LogError(ex, "GetModuleConfig failed.");
-            return new GetModuleConfigResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new GetModuleConfigResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 
@@ -434,12 +434,12 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             };
 
             await _repo.UpsertConfigAsync(entity, tenantId, ct);
-            return new SetModuleConfigResponse { Status = ZenneRelStatus.StatusOk, IsValid = isValid };
+            return new SetModuleConfigResponse { Status = ZenneRelStatus.Ok, IsValid = isValid };
         }
         catch (Exception ex)
         {
             _logger.LogError(ex, "SetModuleConfig failed.");
-            return new SetModuleConfigResponse { Status = ZenneRelStatus.StatusInternalError };
+            return new SetModuleConfigResponse { Status = ZenneRelStatus.InternalError };
         }
     }
 

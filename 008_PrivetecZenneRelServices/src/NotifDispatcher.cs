@@ -105,7 +105,7 @@ public sealed class NotifDispatcher : INotifDispatcher
         DispatchAlertAsync(tenantId, alertType, severity, subject, body, sourceNodeId);
 
     /// <inheritdoc />
-    public async Task<(bool Success, string Detail)> TestChannelAsync(
+    public async Task<(bool Success, string Message)> TestChannelAsync(
         string           tenantId,
         Guid             channelId,
         CancellationToken ct)

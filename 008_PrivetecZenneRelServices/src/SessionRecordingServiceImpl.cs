@@ -37,12 +37,12 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!Guid.TryParse(request.AccessSessionId, out var sessionId))
-            return new StartRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new StartRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var session = await _sessions.GetSessionAsync(
             sessionId, tenantId, context?.CancellationToken ?? default);
         if (session is null)
-            return new StartRecordingResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new StartRecordingResponse { Status = ZenneRelStatus.NotFound };
 
         // If a recording already exists for this session, return it (idempotent).
         var existing = await _sessions.GetRecordingBySessionIdAsync(
@@ -50,7 +50,7 @@ public sealed class SessionRecordingServiceImpl
         if (existing is not null)
             return new StartRecordingResponse
             {
-                Status = ZenneRelStatus.Success,
+                Status = ZenneRelStatus.Ok,
                 RecordingId = existing.Id.ToString(),
                 FilePath = existing.FilePath
             };
@@ -58,7 +58,7 @@ public sealed class SessionRecordingServiceImpl
         var recordingId = Guid.NewGuid();
         var tenantDir = Path.Combine(_config.ResolvedBasePath, tenantId);
         if (!IsWithinBasePath(_config.ResolvedBasePath, tenantDir))
-            return new StartRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new StartRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
         Directory.CreateDirectory(tenantDir);
         var filePath = Path.Combine(tenantDir, $"{recordingId}.bin");
 
@@ -91,7 +91,7 @@ public sealed class SessionRecordingServiceImpl
 
         return new StartRecordingResponse
         {
-            Status = ZenneRelStatus.Success,
+            Status = ZenneRelStatus.Ok,
             RecordingId = recordingId.ToString(),
             FilePath = filePath
         };
@@ -103,15 +103,15 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!Guid.TryParse(request.RecordingId, out var recordingId))
-            return new FinaliseRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new FinaliseRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var recording = await _sessions.GetRecordingAsync(
             recordingId, tenantId, context?.CancellationToken ?? default);
         if (recording is null)
-            return new FinaliseRecordingResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new FinaliseRecordingResponse { Status = ZenneRelStatus.NotFound };
 
         if (recording.Status != "recording")
-            return new FinaliseRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new FinaliseRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         recording.FileSizeBytes = request.FileSize;
         recording.FileChecksum = request.FileChecksum;
@@ -123,20 +123,20 @@ public sealed class SessionRecordingServiceImpl
 
         await _audit.WriteAuditAsync(
             tenantId,
-            resourceType: "session_recording",
+            category: "session_recording",
             action: "RECORDING_FINALISED",
-            actorUserId: request.Actor?.UserId ?? "system",
-            outcome: "success",
-            accessSessionId: recording.AccessSessionId,
+            actorDisplay: request.Actor?.UserId ?? "system",
+            result: "success",
+            sessionId: recording.AccessSessionId,
             detail: $"Recording {recordingId} finalised. " +
                     $"Size: {request.FileSize} bytes, duration: {request.DurationSeconds}s.",
-            cancellationToken: context?.CancellationToken ?? default);
+            ct: context?.CancellationToken ?? default);
 
         _logger.LogInformation(
             "Recording {RecordingId} finalised (size={Bytes}, duration={Secs}s)",
             recordingId, request.FileSize, request.DurationSeconds);
 
-        return new FinaliseRecordingResponse { Status = ZenneRelStatus.Success };
+        return new FinaliseRecordingResponse { Status = ZenneRelStatus.Ok };
     }
 
     public override async Task<GetRecordingResponse> GetRecording(
@@ -145,19 +145,19 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!IsAuditAuthorized(request.Actor))
-            return new GetRecordingResponse { Status = ZenneRelStatus.ErrorForbidden };
+            return new GetRecordingResponse { Status = ZenneRelStatus.PermissionDenied };
 
         if (!Guid.TryParse(request.RecordingId, out var recordingId))
-            return new GetRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new GetRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var recording = await _sessions.GetRecordingAsync(
             recordingId, tenantId, context?.CancellationToken ?? default);
         if (recording is null)
-            return new GetRecordingResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new GetRecordingResponse { Status = ZenneRelStatus.NotFound };
 
         return new GetRecordingResponse
         {
-            Status = ZenneRelStatus.Success,
+            Status = ZenneRelStatus.Ok,
             Recording = ToSummary(recording)
         };
     }
@@ -168,10 +168,10 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!IsAuditAuthorized(request.Actor))
-            return new ListRecordingsResponse { Status = ZenneRelStatus.ErrorForbidden };
+            return new ListRecordingsResponse { Status = ZenneRelStatus.PermissionDenied };
 
         if (!Guid.TryParse(request.GrantId, out var grantId))
-            return new ListRecordingsResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new ListRecordingsResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var pageSize = request.Page?.PageSize is > 0 ? request.Page.PageSize : DefaultPageSize;
         var offset = int.TryParse(request.Page?.PageToken, out var o) ? o : 0;
@@ -179,7 +179,7 @@ public sealed class SessionRecordingServiceImpl
         var recordings = await _sessions.ListRecordingsByGrantAsync(
             grantId, tenantId, pageSize, offset, context?.CancellationToken ?? default);
 
-        var response = new ListRecordingsResponse { Status = ZenneRelStatus.Success };
+        var response = new ListRecordingsResponse { Status = ZenneRelStatus.Ok };
         response.Recordings.AddRange(recordings.Select(ToSummary));
         response.Page = new PageResponse
         {
@@ -219,13 +219,13 @@ public sealed class SessionRecordingServiceImpl
         // Audit the access attempt before streaming starts.
         await _audit.WriteAuditAsync(
             tenantId,
-            resourceType: "session_recording",
+            category: "session_recording",
             action: "RECORDING_STREAMED",
-            actorUserId: request.Actor?.UserId ?? "unknown",
-            outcome: "success",
-            accessSessionId: recording.AccessSessionId,
+            actorDisplay: request.Actor?.UserId ?? "unknown",
+            result: "success",
+            sessionId: recording.AccessSessionId,
             detail: $"Recording {recordingId} streamed by {request.Actor?.UserId}.",
-            cancellationToken: context?.CancellationToken ?? default);
+            ct: context?.CancellationToken ?? default);
 
         await using var fs = File.OpenRead(recording.FilePath);
         var buffer = new byte[_config.ChunkSizeBytes];
@@ -251,18 +251,18 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!IsPamAdmin(request.Actor))
-            return new PurgeRecordingResponse { Status = ZenneRelStatus.ErrorForbidden };
+            return new PurgeRecordingResponse { Status = ZenneRelStatus.PermissionDenied };
 
         if (!Guid.TryParse(request.RecordingId, out var recordingId))
-            return new PurgeRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new PurgeRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var recording = await _sessions.GetRecordingAsync(
             recordingId, tenantId, context?.CancellationToken ?? default);
         if (recording is null)
-            return new PurgeRecordingResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new PurgeRecordingResponse { Status = ZenneRelStatus.NotFound };
 
         if (recording.Status != "finalised")
-            return new PurgeRecordingResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new PurgeRecordingResponse { Status = ZenneRelStatus.InvalidRequest };
 
         // Delete the file from disk.
         if (File.Exists(recording.FilePath))
@@ -277,14 +277,14 @@ public sealed class SessionRecordingServiceImpl
             tenantId,
             eventType: "RECORDING_PURGED",
             severity: "medium",
-            description: $"Recording {recordingId} purged by {request.Actor?.UserId}.",
-            resourceType: "session_recording",
-            resourceId: recordingId.ToString(),
-            cancellationToken: context?.CancellationToken ?? default);
+            detail: $"Recording {recordingId} purged by {request.Actor?.UserId}.",
+            affectedEntityType: "session_recording",
+            affectedEntityId: recordingId.ToString(),
+            ct: context?.CancellationToken ?? default);
 
         _logger.LogInformation("Recording {RecordingId} purged by {Actor}", recordingId, request.Actor?.UserId);
 
-        return new PurgeRecordingResponse { Status = ZenneRelStatus.Success };
+        return new PurgeRecordingResponse { Status = ZenneRelStatus.Ok };
     }
 
     public override async Task<LogAcknowledgementResponse> LogAcknowledgement(
@@ -293,31 +293,31 @@ public sealed class SessionRecordingServiceImpl
         var tenantId = request.Actor?.TenantId ?? DefaultTenantId;
 
         if (!Guid.TryParse(request.AccessSessionId, out var sessionId))
-            return new LogAcknowledgementResponse { Status = ZenneRelStatus.ErrorValidation };
+            return new LogAcknowledgementResponse { Status = ZenneRelStatus.InvalidRequest };
 
         var session = await _sessions.GetSessionAsync(
             sessionId, tenantId, context?.CancellationToken ?? default);
         if (session is null)
-            return new LogAcknowledgementResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new LogAcknowledgementResponse { Status = ZenneRelStatus.NotFound };
 
         var recording = await _sessions.GetRecordingBySessionIdAsync(
             sessionId, tenantId, context?.CancellationToken ?? default);
         if (recording is null)
-            return new LogAcknowledgementResponse { Status = ZenneRelStatus.ErrorNotFound };
+            return new LogAcknowledgementResponse { Status = ZenneRelStatus.NotFound };
 
         recording.AcknowledgementLogged = true;
         await _sessions.UpdateRecordingAsync(recording, tenantId, context?.CancellationToken ?? default);
 
         await _audit.WriteAuditAsync(
             tenantId,
-            resourceType: "session_recording",
+            category: "session_recording",
             action: "RECORDING_ACKNOWLEDGED",
-            actorUserId: request.Actor?.UserId ?? "unknown",
-            outcome: "success",
-            accessSessionId: sessionId,
-            cancellationToken: context?.CancellationToken ?? default);
+            actorDisplay: request.Actor?.UserId ?? "unknown",
+            result: "success",
+            sessionId: sessionId,
+            ct: context?.CancellationToken ?? default);
 
-        return new LogAcknowledgementResponse { Status = ZenneRelStatus.Success };
+        return new LogAcknowledgementResponse { Status = ZenneRelStatus.Ok };
     }
 
     // -------------------------------------------------------------------------

@@ -23,3 +23,25 @@ public enum ValidationStatus
     /// <summary>Time validation failed.</summary>
     Fail
 }
+
+/// <summary>One time source's reading: whether it answered and how far the local clock is from it.</summary>
+public sealed class TimeOffset
+{
+    /// <summary>The source asked, e.g. the NTP server or the LVS endpoint.</summary>
+    public string Source { get; init; } = string.Empty;
+    public bool Reached { get; init; }
+    /// <summary>Source time minus local time, in whole seconds.</summary>
+    public int OffsetSeconds { get; init; }
+}
+
+/// <summary>The validated time and the drift each source showed.</summary>
+public sealed class TimeValidationResult
+{
+    public DateTime ValidatedUtc { get; init; }
+    public int NtpDriftSeconds { get; init; }
+    public int LvsDriftSeconds { get; init; }
+    /// <summary>Set when the sources disagree beyond the allowed drift.</summary>
+    public bool TimeMismatchAlert { get; init; }
+    /// <summary>The sources that answered, comma-separated.</summary>
+    public string SourcesUsed { get; init; } = string.Empty;
+}

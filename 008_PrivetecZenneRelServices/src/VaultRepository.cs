@@ -68,7 +68,7 @@ public sealed class VaultRepository : IVaultRepository
 
     // ── List ─────────────────────────────────────────────────────────────────
 
-    public async Task<(IReadOnlyList<VaultEntry> Entries, string? NextPageToken, int Total)> ListEntriesAsync(
+    public async Task<(IReadOnlyList<VaultEntry> Entries, string? NextPageToken, int TotalCount)> ListEntriesAsync(
         string    tenantId,
         string?   entryTypeFilter,
         Guid?     resourceId,

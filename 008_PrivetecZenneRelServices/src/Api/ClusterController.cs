@@ -2,7 +2,6 @@ using System.Security.Claims;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using Privetec.ZenneRel.Data.Repositories;
 
 namespace Privetec.ZenneRel.Services.Api;
 

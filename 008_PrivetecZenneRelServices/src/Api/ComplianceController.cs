@@ -6,7 +6,6 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using Privetec.ZenneRel.Data.Repositories;
 
 namespace Privetec.ZenneRel.Services.Api;
 

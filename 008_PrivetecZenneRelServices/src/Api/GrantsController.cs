@@ -48,7 +48,7 @@ public sealed class GrantsController : ControllerBase
         var response = await _access.GetGrant(new GetGrantRequest { Actor = BuildActor(), GrantId = id }, null!);
         return response.Status switch
         {
-            ZenneRelStatus.Success => Ok(response.Grant),
+            ZenneRelStatus.Ok => Ok(response.Grant),
             ZenneRelStatus.NotFound => NotFound(ApiError.From("not_found", $"Grant '{id}' not found.")),
             _ => BadRequest(ApiError.From("invalid_request", null))
         };
@@ -67,9 +67,9 @@ public sealed class GrantsController : ControllerBase
 
         return response.Status switch
         {
-            ZenneRelStatus.Success => NoContent(),
+            ZenneRelStatus.Ok => NoContent(),
             ZenneRelStatus.NotFound => NotFound(ApiError.From("not_found", $"Grant '{id}' not found.")),
-            ZenneRelStatus.Failure => StatusCode(500, ApiError.From("module_error", "Module revocation failed. Grant marked as revoke_failed.")),
+            ZenneRelStatus.ModuleError => StatusCode(500, ApiError.From("module_error", "Module revocation failed. Grant marked as revoke_failed.")),
             _ => StatusCode(500, ApiError.From("internal_error", null))
         };
     }

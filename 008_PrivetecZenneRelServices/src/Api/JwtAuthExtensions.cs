@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.IdentityModel.Tokens;
 using Privetec.ZenneRel.Data.Entities.Global;
-using Privetec.ZenneRel.Data.Repositories;
 using Privetec.ZenneRel.Infrastructure.Configuration;
 using Privetec.ZenneRel.Infrastructure.Security;
 

@@ -41,7 +41,7 @@ public sealed class ModulesController : ControllerBase
         };
         var response = await _modules.ListModules(req, null!);
 
-        if (response.Status != ZenneRelStatus.Success)
+        if (response.Status != ZenneRelStatus.Ok)
             return StatusCode(500, ApiError.From("internal_error", null));
 
         var result = response.Modules.Select(m => new ModuleSummaryResponse
@@ -91,7 +91,7 @@ public sealed class ModulesController : ControllerBase
 
         return response.Status switch
         {
-            ZenneRelStatus.Success => CreatedAtAction(nameof(ListModules), null, new ModuleSummaryResponse
+            ZenneRelStatus.Ok => CreatedAtAction(nameof(ListModules), null, new ModuleSummaryResponse
             {
                 ModuleId = response.Module.ModuleId,
                 DisplayName = response.Module.DisplayName,
@@ -103,7 +103,7 @@ public sealed class ModulesController : ControllerBase
                 InstalledAt = response.Module.InstalledAt?.ToDateTime() ?? DateTime.UtcNow
             }),
             ZenneRelStatus.AlreadyExists => Conflict(ApiError.From("already_exists", response.ErrorDetail)),
-            ZenneRelStatus.Failure => UnprocessableEntity(ApiError.From("module_error", response.ErrorDetail)),
+            ZenneRelStatus.ModuleError => UnprocessableEntity(ApiError.From("module_error", response.ErrorDetail)),
             _ => StatusCode(500, ApiError.From("internal_error", response.ErrorDetail))
         };
     }

@@ -71,7 +71,7 @@ public sealed class NotificationsController : ControllerBase
         return resp.Status switch
         {
             ZenneRelStatus.Ok              => Ok(resp.Channel),
-            ZenneRelStatus.InvalidArgument => BadRequest(resp.Status.ToString()),
+            ZenneRelStatus.InvalidRequest => BadRequest(resp.Status.ToString()),
             ZenneRelStatus.AlreadyExists   => Conflict("A channel with that name already exists."),
             _                           => StatusCode(500, resp.Status.ToString())
         };
@@ -90,7 +90,7 @@ public sealed class NotificationsController : ControllerBase
         {
             ZenneRelStatus.Ok              => Ok(resp.Channel),
             ZenneRelStatus.NotFound        => NotFound(),
-            ZenneRelStatus.InvalidArgument => BadRequest(),
+            ZenneRelStatus.InvalidRequest => BadRequest(),
             _                           => StatusCode(500, resp.Status.ToString())
         };
     }
@@ -108,7 +108,7 @@ public sealed class NotificationsController : ControllerBase
         {
             ZenneRelStatus.Ok              => NoContent(),
             ZenneRelStatus.NotFound        => NotFound(),
-            ZenneRelStatus.InvalidArgument => BadRequest(),
+            ZenneRelStatus.InvalidRequest => BadRequest(),
             _                           => StatusCode(500, resp.Status.ToString())
         };
     }
@@ -128,7 +128,7 @@ public sealed class NotificationsController : ControllerBase
         {
             ZenneRelStatus.Ok              => Ok(new { resp.Success, resp.Detail }),
             ZenneRelStatus.NotFound        => NotFound(),
-            ZenneRelStatus.InvalidArgument => BadRequest(),
+            ZenneRelStatus.InvalidRequest => BadRequest(),
             _                           => StatusCode(500, resp.Status.ToString())
         };
     }
@@ -153,7 +153,7 @@ public sealed class NotificationsController : ControllerBase
         return resp.Status switch
         {
             ZenneRelStatus.Ok              => Ok(resp.Subscriptions),
-            ZenneRelStatus.InvalidArgument => BadRequest(),
+            ZenneRelStatus.InvalidRequest => BadRequest(),
             _                           => StatusCode(500, resp.Status.ToString())
         };
     }
@@ -174,7 +174,7 @@ public sealed class NotificationsController : ControllerBase
         {
             ZenneRelStatus.Ok              => Ok(new { subscription_id = resp.SubscriptionId }),
             ZenneRelStatus.NotFound        => NotFound("Channel not found."),
-            ZenneRelStatus.InvalidArgument => BadRequest(),
+            ZenneRelStatus.InvalidRequest => BadRequest(),
             _                           => StatusCode(500, resp.Status.ToString())
         };
     }

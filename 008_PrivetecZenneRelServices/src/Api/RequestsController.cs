@@ -42,12 +42,12 @@ public sealed class RequestsController : ControllerBase
 
         return result.Status switch
         {
-            ZenneRelStatus.ZenneRelSuccess =>
+            ZenneRelStatus.Ok =>
                 CreatedAtAction(nameof(GetRequest), new { id = result.RequestId },
                     new { requestId = result.RequestId, requestNumber = result.RequestNumber, requestStatus = result.RequestStatus.ToString() }),
-            ZenneRelStatus.ZenneRelErrNotFound =>
+            ZenneRelStatus.NotFound =>
                 NotFound(ApiError.From("not_found", "One or more resource IDs not found.")),
-            ZenneRelStatus.ZenneRelErrInvalidArgument =>
+            ZenneRelStatus.InvalidRequest =>
                 BadRequest(ApiError.From("invalid_request", "Duration exceeds the resource maximum or request is malformed.")),
             _ => StatusCode(500, ApiError.From("internal_error")),
         };
@@ -78,8 +78,8 @@ public sealed class RequestsController : ControllerBase
 
         return result.Status switch
         {
-            ZenneRelStatus.ZenneRelSuccess => Ok(result.Request),
-            ZenneRelStatus.ZenneRelErrNotFound => NotFound(ApiError.From("not_found", $"Request '{id}' not found.")),
+            ZenneRelStatus.Ok => Ok(result.Request),
+            ZenneRelStatus.NotFound => NotFound(ApiError.From("not_found", $"Request '{id}' not found.")),
             _ => BadRequest(ApiError.From("invalid_request")),
         };
     }
@@ -95,9 +95,9 @@ public sealed class RequestsController : ControllerBase
 
         return result.Status switch
         {
-            ZenneRelStatus.ZenneRelSuccess => NoContent(),
-            ZenneRelStatus.ZenneRelErrNotFound => NotFound(ApiError.From("not_found", $"Request '{id}' not found.")),
-            ZenneRelStatus.ZenneRelErrInvalidArgument => Conflict(ApiError.From("already_decided", "Request has already been decided and cannot be cancelled.")),
+            ZenneRelStatus.Ok => NoContent(),
+            ZenneRelStatus.NotFound => NotFound(ApiError.From("not_found", $"Request '{id}' not found.")),
+            ZenneRelStatus.InvalidRequest => Conflict(ApiError.From("already_decided", "Request has already been decided and cannot be cancelled.")),
             _ => StatusCode(500, ApiError.From("internal_error")),
         };
     }

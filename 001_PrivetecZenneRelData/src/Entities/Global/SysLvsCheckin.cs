@@ -25,7 +25,7 @@ public sealed class SysLvsCheckin : IHasTimestamps
 
     public DateTime LocalClockUtc { get; set; }
 
-    public double ClockDriftSeconds { get; set; }
+    public int? ClockDriftSeconds { get; set; }
 
     /// <summary>Licence state after this attempt, as LvsStateMachine.StateToString writes it.</summary>
     public string LicenseStateAfter { get; set; } = string.Empty;
