@@ -133,7 +133,7 @@ public static class HostBootstrapper
 
                 var result = SelfSignedCertificateGenerator.Generate(
                     nodeName: config.Node.NodeName,
-                    outputDir: certsDir,
+                    outputBasePath: certsDir,
                     logger: logFactory.CreateLogger<CertificateLoader>());
 
                 // Install CA cert to local trust store so health-service connections pass mTLS
@@ -226,7 +226,7 @@ public static class HostBootstrapper
             var engine    = new MigrationEngine(
                 discovery,
                 logFactory.CreateLogger<MigrationEngine>(),
-                applicationVersion: GetVersion());
+                appVersion: GetVersion());
 
             // Global migrations must be applied before tenant migrations in Step 7 and before
             // seeding in Step 8, which needs sys_tenants and pam_users.
@@ -339,23 +339,64 @@ public static class HostBootstrapper
         // here never reaches the migration-failure handler.
         try
         {
-            // Seed default tenant
-            await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM sys_tenants WHERE tenant_id = 'default')
-    INSERT INTO sys_tenants (tenant_id, tenant_name, db_server_id, db_name, status, created_at, updated_at)
+            var now = DateTime.UtcNow;
+            if (config.Database.DbType.Equals("postgresql", StringComparison.OrdinalIgnoreCase))
+            {
+                // PostgreSQL has no IF statement outside a function: each insert selects its row
+                // only while it is missing.
+                await db.Database.ExecuteSqlRawAsync(@"    INSERT INTO sys_tenants (id, short_code, display_name, status, provisioned_at, created_at, updated_at)
+    SELECT {0}, {1}, {2}, {3}, {4}, {4}, {4}
+    WHERE NOT EXISTS (SELECT 1 FROM sys_tenants WHERE short_code = {1})",
+                    new object[] { Guid.NewGuid(), "default", "Default Tenant", "active", now }, ct);
+
+                await db.Database.ExecuteSqlRawAsync(@"    INSERT INTO pam_users (id, username, display_name, email, password_hash,
+        account_source, is_active, created_at, updated_at)
+    SELECT {0}, {1}, {2}, {3}, {4}, {5}, {6}, {7}, {7}
+    WHERE NOT EXISTS (SELECT 1 FROM pam_users WHERE username = {1} AND deleted_at IS NULL)",
+                    new object[]
+                    {
+                        Guid.NewGuid(),
+                        config.Setup.AdminUsername,
+                        config.Setup.AdminDisplayName,
+                        config.Setup.AdminEmail,
+                        config.Setup.AdminPasswordHash,
+                        "local",
+                        true,
+                        now,
+                    },
+                    ct);
+            }
+            else
+            {
+                // Seed default tenant
+                await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM sys_tenants WHERE short_code = 'default')
+    INSERT INTO sys_tenants (short_code, display_name, db_server_id, db_name, status, created_at, updated_at)
     VALUES ('default', 'Default Tenant', NULL, NULL, 'active', GETUTCDATE(), GETUTCDATE())", ct);
 
-            // Seed admin user
-            var rows = await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM pam_users WHERE username = {0} AND deleted_at IS NULL)
+                // Seed admin user
+                var rows = await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM pam_users WHERE username = {0} AND deleted_at IS NULL)
     INSERT INTO pam_users (id, username, display_name, email, password_hash,
         account_source, is_active, created_at, updated_at)
     VALUES (NEWID(), {0}, {1}, {2}, {3}, 'local', 1, GETUTCDATE(), GETUTCDATE())",
-                new object[]
-                {
-                    config.Setup.AdminUsername,
-                    config.Setup.AdminDisplayName,
-                    config.Setup.AdminEmail,
-                    config.Setup.AdminPasswordHash,
-                },
+                    new object[]
+                    {
+                        config.Setup.AdminUsername,
+                        config.Setup.AdminDisplayName,
+                        config.Setup.AdminEmail,
+                        config.Setup.AdminPasswordHash,
+                    },
+                    ct);
+            }
+
+            // The admin holds the roles that the administrators' endpoints ask for; the statement
+            // is written once and translated for the dialect.
+            await db.Database.ExecuteSqlRawAsync(MigrationDialectAdapter.Translate(@"    INSERT INTO pam_user_roles (id, user_id, role_id, assigned_by, assigned_at, created_at, updated_at)
+    SELECT NEWID(), u.id, r.id, u.id, {1}, {1}, {1}
+    FROM pam_users u CROSS JOIN pam_roles r
+    WHERE u.username = {0} AND u.deleted_at IS NULL
+      AND r.role_code IN ({2}, {3}, {4}, {5}, {6})
+      AND NOT EXISTS (SELECT 1 FROM pam_user_roles ur WHERE ur.user_id = u.id AND ur.role_id = r.id)", config.Database.DbType),
+                new object[] { config.Setup.AdminUsername, now, "pam_admin", "admin", "security_admin", "audit_reviewer", "msp_admin" },
                 ct);
 
             log.Information("Default tenant and admin user '{Username}' seeded.", config.Setup.AdminUsername);

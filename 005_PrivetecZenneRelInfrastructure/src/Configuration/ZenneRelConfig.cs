@@ -57,6 +57,10 @@ public sealed class NodeConfig
     /// </summary>
     public string NodeName { get; set; } = "zennerel-node-01";
     public int GrpcPortBase { get; set; } = 7001;
+    /// <summary>
+    /// Address the server's REST port (7101) and gRPC ports listen on; 0.0.0.0 is every interface.
+    /// </summary>
+    public string ListenAddress { get; set; } = "0.0.0.0";
 }
 
 public sealed class DatabaseConfig

@@ -3,6 +3,7 @@ using System.IdentityModel.Tokens.Jwt;
 using Microsoft.AspNetCore.Authentication.JwtBearer;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.IdentityModel.JsonWebTokens;
 using Microsoft.IdentityModel.Tokens;
 using Privetec.ZenneRel.Data.Entities.Global;
 using Privetec.ZenneRel.Infrastructure.Configuration;
@@ -27,6 +28,11 @@ public static class JwtAuthExtensions
         services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme)
             .AddJwtBearer(options =>
             {
+                // Keep the tenant claim under the name SessionTokenService writes it ("tid"); the
+                // default inbound map would rename it.
+                foreach (var handler in options.TokenHandlers.OfType<JsonWebTokenHandler>())
+                    handler.InboundClaimTypeMap.Remove("tid");
+
                 options.TokenValidationParameters = new TokenValidationParameters
                 {
                     ValidateIssuer = true,

@@ -6,6 +6,7 @@ using Privetec.ZenneRel.Infrastructure.Security.Backends;
 
 namespace Privetec.ZenneRel.Tests.Infrastructure;
 
+[Collection("ProcessEnvironment")]
 public sealed class ConfigurationTests
 {
     /// <summary>A kernel keyring slot of the test's own, so the machine's CEK is never touched.</summary>
