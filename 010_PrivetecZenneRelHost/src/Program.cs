@@ -153,6 +153,7 @@ public static class Program
         services.AddSingleton<LicenseGatingInterceptor>();
         services.AddGrpc(o => o.Interceptors.Add<LicenseGatingInterceptor>());
         services.AddSingleton<HealthServiceImpl>();
+        services.AddSingleton<AuthServiceImpl>();
         services.AddSingleton<AuditServiceImpl>();
         services.AddSingleton<SessionRecordingServiceImpl>();
 
@@ -175,6 +176,7 @@ public static class Program
         app.MapControllers().RequireHost($"*:{RestPort}");
         HealthPingEndpoint.Map(app);
         MapGrpc<HealthServiceImpl>(app, config, "health-service");
+        MapGrpc<AuthServiceImpl>(app, config, "auth-service");
         MapGrpc<AuditServiceImpl>(app, config, "audit-service");
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
         return app;

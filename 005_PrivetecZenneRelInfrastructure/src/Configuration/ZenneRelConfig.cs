@@ -99,6 +99,9 @@ public sealed class AuthConfig
     public string JwtAudience { get; set; } = "zennerel-api";
     public int PreAuthTokenExpiryMinutes { get; set; } = 5;
     public int KeyRotationOverlapMinutes { get; set; } = 5;
+    /// <summary>Wrong passwords in a row that lock the account for <see cref="LockoutMinutes"/>.</summary>
+    public int MaxFailedLoginAttempts { get; set; } = 5;
+    public int LockoutMinutes { get; set; } = 15;
 }
 
 public sealed class RedisConfig

@@ -51,6 +51,16 @@ public static class JwtAuthExtensions
 
                 options.Events = new JwtBearerEvents
                 {
+                    // The token carries no roles: the user's role codes are added on each request,
+                    // so that [Authorize(Roles = ...)] sees them as they stand.
+                    OnTokenValidated = async ctx =>
+                    {
+                        var identity = (ClaimsIdentity)ctx.Principal!.Identity!;
+                        if (!Guid.TryParse(identity.FindFirst(ClaimTypes.NameIdentifier)?.Value, out var userId)) return;
+                        var users = ctx.HttpContext.RequestServices.GetRequiredService<IUserRepository>();
+                        var roles = await users.GetUserRoleCodesAsync(userId, identity.FindFirst("tid")?.Value ?? "default", ctx.HttpContext.RequestAborted);
+                        identity.AddClaims(roles.Select(role => new Claim(ClaimTypes.Role, role)));
+                    },
                     OnChallenge = ctx =>
                     {
                         ctx.HandleResponse();

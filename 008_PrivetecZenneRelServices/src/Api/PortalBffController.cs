@@ -147,7 +147,7 @@ public sealed class PortalBffController : ControllerBase
     public async Task<IActionResult> GetDashboard(CancellationToken ct)
     {
         var tenantId = User.FindFirstValue("tid") ?? "default";
-        var activeGrants = await _access.GetActiveGrantsAsync(tenantId, limit: 10, ct: ct);
+        var activeGrants = await _access.GetActiveGrantsAsync(tenantId, pageSize: 10, offset: 0, ct: ct);
         var pendingTasks = await _workflow.ListPendingRequestsAsync(tenantId, limit: 10, ct);
 
         return Ok(new
