@@ -26,11 +26,12 @@ public sealed class ApprovalRepository : IApprovalRepository
             .ToListAsync(ct);
     }
 
-    /// <summary>The policy's rules in stage order.</summary>
+    /// <summary>The policy's rules in stage order, each with its approver role (role codes are what callers hold).</summary>
     public async Task<IReadOnlyList<WfApprovalPolicyRule>> GetPolicyRulesAsync(Guid policyId, string tenantId, CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
         return await db.WfApprovalPolicyRules
+            .Include(r => r.ApproverRole)
             .Where(r => r.PolicyId == policyId)
             .OrderBy(r => r.Stage).ThenBy(r => r.CreatedAt)
             .ToListAsync(ct);

@@ -13,23 +13,28 @@ public sealed class WorkflowRepository : IWorkflowRepository
     public async Task<Guid> CreateRequestAsync(WfRequest request, IReadOnlyList<WfRequestItem> items, string tenantId, CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
-        // Both saves share this transaction, so a failure adding items rolls back the request too;
-        // without it a request could persist with no items.
-        await using var tx = await db.Database.BeginTransactionAsync(ct);
-
-        db.WfRequests.Add(request);
-        // Saved first so request.Id is populated (if store-generated) before items copy it as
-        // their foreign key.
-        await db.SaveChangesAsync(ct);
-
-        foreach (var item in items)
+        // The provider retries on transient failures, so the transaction runs through its execution
+        // strategy as one unit.
+        return await db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
         {
-            item.RequestId = request.Id;
-            db.WfRequestItems.Add(item);
-        }
-        await db.SaveChangesAsync(ct);
-        await tx.CommitAsync(ct);
-        return request.Id;
+            // Both saves share this transaction, so a failure adding items rolls back the request too;
+            // without it a request could persist with no items.
+            await using var tx = await db.Database.BeginTransactionAsync(ct);
+
+            db.WfRequests.Add(request);
+            // Saved first so request.Id is populated (if store-generated) before items copy it as
+            // their foreign key.
+            await db.SaveChangesAsync(ct);
+
+            foreach (var item in items)
+            {
+                item.RequestId = request.Id;
+                db.WfRequestItems.Add(item);
+            }
+            await db.SaveChangesAsync(ct);
+            await tx.CommitAsync(ct);
+            return request.Id;
+        });
     }
 
     public async Task<WfRequest?> GetRequestAsync(Guid requestId, string tenantId, CancellationToken ct)

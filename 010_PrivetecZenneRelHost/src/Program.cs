@@ -156,6 +156,8 @@ public static class Program
         services.AddSingleton<AuthServiceImpl>();
         services.AddSingleton<AuditServiceImpl>();
         services.AddSingleton<SessionRecordingServiceImpl>();
+        services.AddSingleton<AccessServiceImpl>();
+        services.AddSingleton<WorkflowServiceImpl>();
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -179,6 +181,8 @@ public static class Program
         MapGrpc<AuthServiceImpl>(app, config, "auth-service");
         MapGrpc<AuditServiceImpl>(app, config, "audit-service");
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
+        MapGrpc<WorkflowServiceImpl>(app, config, "workflow-service");
+        MapGrpc<AccessServiceImpl>(app, config, "access-service");
         return app;
     }
 

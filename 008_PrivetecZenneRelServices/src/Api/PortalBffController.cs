@@ -194,7 +194,7 @@ public sealed class PortalBffController : ControllerBase
             Id = Guid.NewGuid(),
             RequestNumber = $"EXT-{DateTime.UtcNow:yyyyMMddHHmmss}-{gid.ToString()[..8]}",
             RequestorId = uid,
-            Status = "pending_approval",
+            Status = "pending",
             Justification = $"Grant extension: {body.Reason ?? "additional time needed"}",
             RequestedDurationMinutes = requestedMinutes,
             SubmittedAt = DateTime.UtcNow,
