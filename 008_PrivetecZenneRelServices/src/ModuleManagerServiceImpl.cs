@@ -135,11 +135,11 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             await _auditWriter.WriteAuditAsync(
                 tenantId: tenantId,
-                eventCategory: "module_action",
-                eventType: "MODULE_INSTALLED",
-                actorDisplayName: request.Actor?.DisplayName ?? "system",
-                outcome: "success",
-                targetResourceId: manifest.ModuleId,
+                category: "module_action",
+                action: "MODULE_INSTALLED",
+                actorDisplay: request.Actor?.DisplayName ?? "system",
+                result: "success",
+                resourceDisplay: manifest.ModuleId,
                 ct: ct);
 
             _logger.LogInformation("Module '{ModuleId}' v{Version} installed for tenant {TenantId}.",
@@ -174,11 +174,11 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
 
             await _auditWriter.WriteAuditAsync(
                 tenantId: tenantId,
-                eventCategory: "module_action",
-                eventType: "MODULE_UNINSTALLED",
-                actorDisplayName: request.Actor?.DisplayName ?? "system",
-                outcome: "success",
-                targetResourceId: request.ModuleId,
+                category: "module_action",
+                action: "MODULE_UNINSTALLED",
+                actorDisplay: request.Actor?.DisplayName ?? "system",
+                result: "success",
+                resourceDisplay: request.ModuleId,
                 ct: ct);
 
             return new UninstallModuleResponse { Status = ZenneRelStatus.Ok };
@@ -199,6 +199,18 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
         try
         {
             await _repo.SetEnabledAsync(request.ModuleId, true, tenantId, ct);
+
+            // Start its module host again (DisableModule stopped it), from the manifest extracted at install.
+            var row = await _repo.GetModuleAsync(request.ModuleId, tenantId, ct);
+            if (row is not null)
+            {
+                var moduleDir = GetModuleDirectory(row.ModuleId, row.Version);
+                var manifest = JsonSerializer.Deserialize<ModuleManifest>(
+                    await File.ReadAllBytesAsync(Path.Combine(moduleDir, "module.manifest.json"), ct),
+                    new JsonSerializerOptions { PropertyNameCaseInsensitive = true })!;
+                await _processRegistry.GetOrStartAsync(tenantId, row.ModuleId, moduleDir,
+                    manifest.EntryAssembly, manifest.EntryType, _moduleHostExe, ct);
+            }
             return new EnableModuleResponse { Status = ZenneRelStatus.Ok };
         }
         catch (Exception ex)
@@ -477,7 +489,7 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
     }
 
     private string GetModuleDirectory(string moduleId, string version) =>
-        Path.Combine(_config.ModulesBasePath, moduleId, version);
+        Path.Combine(_config.ResolvedModulesBasePath, moduleId, version);
 
     private static ModuleSummary ToSummary(ModRegistry m)
     {

@@ -148,6 +148,11 @@ public static class Program
         services.AddSingleton<BreakGlassAccountService>();
         services.AddSingleton<PolicyEvaluationEngine>();
         services.AddSingleton<RiskScoringService>();
+        services.AddSingleton<ModuleProcessRegistry>();
+        // The vault proxy serves ModuleManagerServiceImpl the "dra" and "pa" accounts of any tenant.
+        services.AddSingleton<IModuleCredentialService>(sp => new ModuleVaultClientProxy(
+            sp.GetRequiredService<IVaultRepository>(), sp.GetRequiredService<IKekManager>(), ["dra", "pa"],
+            "default", "module-manager", sp.GetRequiredService<ILogger<ModuleVaultClientProxy>>()));
 
         // gRPC services, each also injectable as its concrete type.
         services.AddSingleton<LicenseGatingInterceptor>();
@@ -155,6 +160,8 @@ public static class Program
         services.AddSingleton<HealthServiceImpl>();
         services.AddSingleton<AuditServiceImpl>();
         services.AddSingleton<SessionRecordingServiceImpl>();
+        services.AddSingleton<ModuleManagerServiceImpl>();
+        services.AddSingleton<IModuleOperationExecutor>(sp => sp.GetRequiredService<ModuleManagerServiceImpl>());
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -177,6 +184,7 @@ public static class Program
         MapGrpc<HealthServiceImpl>(app, config, "health-service");
         MapGrpc<AuditServiceImpl>(app, config, "audit-service");
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
+        MapGrpc<ModuleManagerServiceImpl>(app, config, "module-manager-service");
         return app;
     }
 

@@ -135,8 +135,9 @@ public sealed class ModuleSigningService
         if (currentHash != sigInfo.Payload.PackageHash)
             throw new InvalidOperationException("Package hash mismatch — the .rmod file has been modified since the customer signed it.");
 
+        // The type and CoSignedAt change; ExpiresAt stays as the customer signed it, so that
+        // validation can restore the customer's payload (see ValidateCoSignedModule).
         sigInfo.Payload.SignatureType = "co-signed";
-        sigInfo.Payload.ExpiresAt = null;
         sigInfo.Payload.CoSignedAt = DateTime.UtcNow;
 
         var combinedPayload = JsonSerializer.Serialize(new
@@ -319,7 +320,12 @@ public sealed class ModuleSigningService
         }
         else if (customerKey != null)
         {
-            var payloadJson = JsonSerializer.Serialize(sigInfo.Payload);
+            // The customer signed the payload before co-signing: a "dev" one (it has an expiry)
+            // or a "pending-cosign" one, without CoSignedAt.
+            var customerPayload = JsonSerializer.Deserialize<ModuleSignaturePayload>(JsonSerializer.Serialize(sigInfo.Payload))!;
+            customerPayload.SignatureType = customerPayload.ExpiresAt.HasValue ? "dev" : "pending-cosign";
+            customerPayload.CoSignedAt = null;
+            var payloadJson = JsonSerializer.Serialize(customerPayload);
             var valid = customerKey.VerifyData(
                 Encoding.UTF8.GetBytes(payloadJson),
                 Convert.FromBase64String(sigInfo.CustomerSignature),
@@ -423,11 +429,11 @@ public sealed class ModuleSigningService
     private static ModuleManifest ReadManifestFromRmod(string rmodPath)
     {
         using var zip = ZipFile.OpenRead(rmodPath);
-        var entry = zip.GetEntry("manifest.json")
-            ?? throw new InvalidOperationException("manifest.json not found in .rmod.");
+        var entry = zip.GetEntry("module.manifest.json")
+            ?? throw new InvalidOperationException("module.manifest.json not found in .rmod.");
         using var stream = entry.Open();
         return JsonSerializer.Deserialize<ModuleManifest>(stream)
-            ?? throw new InvalidOperationException("Failed to parse manifest.json.");
+            ?? throw new InvalidOperationException("Failed to parse module.manifest.json.");
     }
 
     private static string ComputeSha256(byte[] data)
@@ -516,7 +522,7 @@ public sealed class ModuleSignatureInfo
 
 /// <summary>
 /// Module manifest — the metadata required for any ZENNEREL module.
-/// Embedded in the .rmod package as manifest.json.
+/// Embedded in the .rmod package as module.manifest.json.
 /// </summary>
 public sealed class ModuleManifest
 {
