@@ -140,6 +140,9 @@ public static class Program
         // Services.
         services.AddHttpClient("notif", c => c.Timeout = TimeSpan.FromSeconds(config.Notif.HttpTimeoutSeconds));
         services.AddSingleton<INotifDispatcher, NotifDispatcher>();
+        services.AddHttpClient("siem", c => c.Timeout = TimeSpan.FromSeconds(config.Siem.HttpTimeoutSeconds));
+        services.AddSingleton<ISiemForwarder, SiemForwarder>();
+        services.AddSingleton<INotificationSender, NotificationSender>();
         services.AddSingleton<IAuditWriter, AuditWriter>();
         services.AddSingleton<ITenantProvider, SingleTenantProvider>();
         services.AddSingleton<PreAuthStore>();
@@ -155,6 +158,7 @@ public static class Program
         services.AddSingleton<HealthServiceImpl>();
         services.AddSingleton<AuditServiceImpl>();
         services.AddSingleton<SessionRecordingServiceImpl>();
+        services.AddSingleton<NotifServiceImpl>();
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -162,6 +166,8 @@ public static class Program
         services.AddHostedService<HeartbeatWorker>();
         services.AddHostedService<UsmsPeriodicValidator>();
         services.AddHostedService<RevokeExpiredGrantsScheduler>();
+        services.AddHostedService<OutboxProcessor>();
+        services.AddHostedService<GrantExpiryNotificationService>();
         services.AddHostedService<HaAgentService>();
 
         // REST.
@@ -177,6 +183,7 @@ public static class Program
         MapGrpc<HealthServiceImpl>(app, config, "health-service");
         MapGrpc<AuditServiceImpl>(app, config, "audit-service");
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
+        MapGrpc<NotifServiceImpl>(app, config, "notification-service");
         return app;
     }
 
