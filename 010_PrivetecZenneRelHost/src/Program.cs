@@ -140,6 +140,9 @@ public static class Program
         // Services.
         services.AddHttpClient("notif", c => c.Timeout = TimeSpan.FromSeconds(config.Notif.HttpTimeoutSeconds));
         services.AddSingleton<INotifDispatcher, NotifDispatcher>();
+        services.AddHttpClient("siem", c => c.Timeout = TimeSpan.FromSeconds(config.Siem.HttpTimeoutSeconds));
+        services.AddSingleton<ISiemForwarder, SiemForwarder>();
+        services.AddSingleton<INotificationSender, NotificationSender>();
         services.AddSingleton<IAuditWriter, AuditWriter>();
         services.AddSingleton<ITenantProvider, SingleTenantProvider>();
         services.AddSingleton<PreAuthStore>();
@@ -162,9 +165,11 @@ public static class Program
         services.AddSingleton<AuditServiceImpl>();
         services.AddSingleton<SessionRecordingServiceImpl>();
         services.AddSingleton<AccessServiceImpl>();
+        services.AddSingleton<Privetec.ZenneRel.V1.AccessService.AccessServiceBase>(sp => sp.GetRequiredService<AccessServiceImpl>());
         services.AddSingleton<WorkflowServiceImpl>();
         services.AddSingleton<ModuleManagerServiceImpl>();
         services.AddSingleton<IModuleOperationExecutor>(sp => sp.GetRequiredService<ModuleManagerServiceImpl>());
+        services.AddSingleton<NotifServiceImpl>();
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -172,6 +177,8 @@ public static class Program
         services.AddHostedService<HeartbeatWorker>();
         services.AddHostedService<UsmsPeriodicValidator>();
         services.AddHostedService<RevokeExpiredGrantsScheduler>();
+        services.AddHostedService<OutboxProcessor>();
+        services.AddHostedService<GrantExpiryNotificationService>();
         services.AddHostedService<HaAgentService>();
 
         // REST.
@@ -191,6 +198,7 @@ public static class Program
         MapGrpc<WorkflowServiceImpl>(app, config, "workflow-service");
         MapGrpc<AccessServiceImpl>(app, config, "access-service");
         MapGrpc<ModuleManagerServiceImpl>(app, config, "module-manager-service");
+        MapGrpc<NotifServiceImpl>(app, config, "notification-service");
         return app;
     }
 
