@@ -339,8 +339,8 @@ public sealed class LicenseServiceImpl : LicenseService.LicenseServiceBase
             // Get time anchor for sign-off.
             var timeResult = await _timeService.GetValidatedTimeAsync(ct);
 
-            // Record the attempt; success is determined by whether an endpoint is configured.
-            var success = !string.IsNullOrEmpty(endpoint);
+            // Record the attempt; it succeeds when the licence server answered the time query.
+            var success = timeResult.SourcesUsed.Split(',').Contains("lvs");
 
             // Get last successful check-in to determine state AFTER this attempt.
             var lastSuccess = await _checkinRepo.GetLastSuccessfulCheckinAsync(tenantId, ct);

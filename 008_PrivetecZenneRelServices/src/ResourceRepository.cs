@@ -23,6 +23,7 @@ public sealed class ResourceRepository : IResourceRepository
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
         return await db.ResResources
+            .Include(r => r.CredentialProfile)
             .FirstOrDefaultAsync(r => r.Id == resourceId && r.DeletedAt == null, ct);
     }
 

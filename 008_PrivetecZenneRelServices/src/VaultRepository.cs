@@ -30,13 +30,18 @@ public sealed class VaultRepository : IVaultRepository
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
 
-        // The data key and the entry are saved in one transaction, so an entry is never stored
-        // without the key that encrypts it, and the reverse.
-        await using var tx = await db.Database.BeginTransactionAsync(ct);
-        db.VaultDekStores.Add(dek);
-        db.VaultEntries.Add(entry);
-        await db.SaveChangesAsync(ct);
-        await tx.CommitAsync(ct);
+        // The provider retries on transient failures, so the transaction runs through its execution
+        // strategy as one unit.
+        await db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
+        {
+            // The data key and the entry are saved in one transaction, so an entry is never stored
+            // without the key that encrypts it, and the reverse.
+            await using var tx = await db.Database.BeginTransactionAsync(ct);
+            db.VaultDekStores.Add(dek);
+            db.VaultEntries.Add(entry);
+            await db.SaveChangesAsync(ct);
+            await tx.CommitAsync(ct);
+        });
     }
 
     // ── Read (with DEK) ───────────────────────────────────────────────────────
@@ -136,30 +141,35 @@ public sealed class VaultRepository : IVaultRepository
         CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
-        await using var tx = await db.Database.BeginTransactionAsync(ct);
+        // The provider retries on transient failures, so the transaction runs through its execution
+        // strategy as one unit.
+        return await db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
+        {
+            await using var tx = await db.Database.BeginTransactionAsync(ct);
 
-        var entry = await db.VaultEntries.FirstOrDefaultAsync(e => e.Id == entryId, ct);
-        // Returning here skips the commit. The transaction is rolled back on dispose, so neither
-        // the old key deprecation nor the new key is saved.
-        if (entry is null) return false;
+            var entry = await db.VaultEntries.FirstOrDefaultAsync(e => e.Id == entryId, ct);
+            // Returning here skips the commit. The transaction is rolled back on dispose, so neither
+            // the old key deprecation nor the new key is saved.
+            if (entry is null) return false;
 
-        // The old data key is marked deprecated but kept, not deleted. A missing old key is
-        // tolerated and the rotation still proceeds.
-        var oldDek = await db.VaultDekStores.FirstOrDefaultAsync(d => d.Id == oldDekId, ct);
-        if (oldDek is not null)
-            oldDek.DeprecatedAt = DateTime.UtcNow;
+            // The old data key is marked deprecated but kept, not deleted. A missing old key is
+            // tolerated and the rotation still proceeds.
+            var oldDek = await db.VaultDekStores.FirstOrDefaultAsync(d => d.Id == oldDekId, ct);
+            if (oldDek is not null)
+                oldDek.DeprecatedAt = DateTime.UtcNow;
 
-        db.VaultDekStores.Add(newDek);
+            db.VaultDekStores.Add(newDek);
 
-        entry.CredentialEnc     = credentialEnc;
-        entry.CredentialMasked  = credentialMasked;
-        entry.DekId             = newDekId;
-        entry.LastRotatedAt     = DateTime.UtcNow;
-        entry.RotationFailureCount = 0;
+            entry.CredentialEnc     = credentialEnc;
+            entry.CredentialMasked  = credentialMasked;
+            entry.DekId             = newDekId;
+            entry.LastRotatedAt     = DateTime.UtcNow;
+            entry.RotationFailureCount = 0;
 
-        await db.SaveChangesAsync(ct);
-        await tx.CommitAsync(ct);
-        return true;
+            await db.SaveChangesAsync(ct);
+            await tx.CommitAsync(ct);
+            return true;
+        });
     }
 
     // ── Checkout tracking ─────────────────────────────────────────────────────
@@ -247,15 +257,20 @@ public sealed class VaultRepository : IVaultRepository
         CancellationToken    ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
-        // The key, entry and service account commit together. If any insert fails, none of the
-        // three remain.
-        await using var tx = await db.Database.BeginTransactionAsync(ct);
+        // The provider retries on transient failures, so the transaction runs through its execution
+        // strategy as one unit.
+        await db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
+        {
+            // The key, entry and service account commit together. If any insert fails, none of the
+            // three remain.
+            await using var tx = await db.Database.BeginTransactionAsync(ct);
 
-        db.VaultDekStores.Add(dek);
-        db.VaultEntries.Add(entry);
-        db.VaultServiceAccounts.Add(serviceAccount);
-        await db.SaveChangesAsync(ct);
-        await tx.CommitAsync(ct);
+            db.VaultDekStores.Add(dek);
+            db.VaultEntries.Add(entry);
+            db.VaultServiceAccounts.Add(serviceAccount);
+            await db.SaveChangesAsync(ct);
+            await tx.CommitAsync(ct);
+        });
     }
 
     public async Task<IReadOnlyList<VaultEntry>> GetEntriesDueForRotationAsync(
@@ -318,32 +333,37 @@ public sealed class VaultRepository : IVaultRepository
         CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
-        await using var tx = await db.Database.BeginTransactionAsync(ct);
+        // The provider retries on transient failures, so the transaction runs through its execution
+        // strategy as one unit.
+        await db.Database.CreateExecutionStrategy().ExecuteAsync(async () =>
+        {
+            await using var tx = await db.Database.BeginTransactionAsync(ct);
 
-        // A missing entry returns before SaveChanges. The open transaction is then disposed
-        // without a commit, so nothing is written.
-        var entry = await db.VaultEntries.FirstOrDefaultAsync(e => e.Id == entryId, ct);
-        if (entry is null) return;
+            // A missing entry returns before SaveChanges. The open transaction is then disposed
+            // without a commit, so nothing is written.
+            var entry = await db.VaultEntries.FirstOrDefaultAsync(e => e.Id == entryId, ct);
+            if (entry is null) return;
 
-        var oldDek = await db.VaultDekStores.FirstOrDefaultAsync(d => d.Id == oldDekId, ct);
-        if (oldDek is not null)
-            oldDek.DeprecatedAt = DateTime.UtcNow;
+            var oldDek = await db.VaultDekStores.FirstOrDefaultAsync(d => d.Id == oldDekId, ct);
+            if (oldDek is not null)
+                oldDek.DeprecatedAt = DateTime.UtcNow;
 
-        db.VaultDekStores.Add(newDek);
+            db.VaultDekStores.Add(newDek);
 
-        entry.CredentialEnc       = credentialEnc;
-        entry.CredentialMasked    = credentialMasked;
-        entry.DekId               = newDekId;
-        entry.LastRotatedAt       = rotatedAt;
-        // This overwrites the ten-minute claim value with the real next schedule. A null value
-        // takes the entry out of scheduled rotation.
-        entry.NextRotationAt      = nextRotationAt;
-        entry.RotationFailureCount = 0;
-        entry.LastRotationError   = null;
-        entry.UpdatedAt           = DateTime.UtcNow;
+            entry.CredentialEnc       = credentialEnc;
+            entry.CredentialMasked    = credentialMasked;
+            entry.DekId               = newDekId;
+            entry.LastRotatedAt       = rotatedAt;
+            // This overwrites the ten-minute claim value with the real next schedule. A null value
+            // takes the entry out of scheduled rotation.
+            entry.NextRotationAt      = nextRotationAt;
+            entry.RotationFailureCount = 0;
+            entry.LastRotationError   = null;
+            entry.UpdatedAt           = DateTime.UtcNow;
 
-        await db.SaveChangesAsync(ct);
-        await tx.CommitAsync(ct);
+            await db.SaveChangesAsync(ct);
+            await tx.CommitAsync(ct);
+        });
     }
 
     /// <summary>

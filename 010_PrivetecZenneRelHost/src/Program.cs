@@ -148,6 +148,14 @@ public static class Program
         services.AddSingleton<BreakGlassAccountService>();
         services.AddSingleton<PolicyEvaluationEngine>();
         services.AddSingleton<RiskScoringService>();
+        services.AddSingleton<ITimeValidationService, TimeValidationService>();
+        services.AddSingleton<CredentialRotationService>();
+        // The AI provider, only when configured: without it risk scoring stays rule-based.
+        if (config.Ai.Enabled)
+        {
+            services.AddSingleton<IAiProvider, HttpAiProvider>();
+            services.AddHostedService<EmbeddingWorker>();
+        }
 
         // gRPC services, each also injectable as its concrete type.
         services.AddSingleton<LicenseGatingInterceptor>();
@@ -158,6 +166,7 @@ public static class Program
         services.AddSingleton<SessionRecordingServiceImpl>();
         services.AddSingleton<AccessServiceImpl>();
         services.AddSingleton<WorkflowServiceImpl>();
+        services.AddSingleton<LicenseServiceImpl>();
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -166,6 +175,7 @@ public static class Program
         services.AddHostedService<UsmsPeriodicValidator>();
         services.AddHostedService<RevokeExpiredGrantsScheduler>();
         services.AddHostedService<HaAgentService>();
+        services.AddHostedService<CredentialRotationScheduler>();
 
         // REST.
         services.AddControllers().AddApplicationPart(typeof(ResourcesController).Assembly);
@@ -183,6 +193,7 @@ public static class Program
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
         MapGrpc<WorkflowServiceImpl>(app, config, "workflow-service");
         MapGrpc<AccessServiceImpl>(app, config, "access-service");
+        MapGrpc<LicenseServiceImpl>(app, config, "license-service");
         return app;
     }
 

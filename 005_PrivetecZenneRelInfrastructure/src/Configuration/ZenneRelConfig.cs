@@ -90,6 +90,8 @@ public sealed class LvsConfig
     public string? MirrorEndpoint { get; set; }
     public int CheckInIntervalDays { get; set; } = 7;
     public bool OfflineMode { get; set; } = false;
+    /// <summary>NTP server the licence time check also asks (SNTP, UDP 123); empty asks none.</summary>
+    public string NtpServer { get; set; } = string.Empty;
 }
 
 public sealed class AuthConfig
