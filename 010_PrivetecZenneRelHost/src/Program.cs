@@ -156,6 +156,11 @@ public static class Program
             services.AddSingleton<IAiProvider, HttpAiProvider>();
             services.AddHostedService<EmbeddingWorker>();
         }
+        services.AddSingleton<ModuleProcessRegistry>();
+        // The vault proxy serves ModuleManagerServiceImpl the "dra" and "pa" accounts of any tenant.
+        services.AddSingleton<IModuleCredentialService>(sp => new ModuleVaultClientProxy(
+            sp.GetRequiredService<IVaultRepository>(), sp.GetRequiredService<IKekManager>(), ["dra", "pa"],
+            "default", "module-manager", sp.GetRequiredService<ILogger<ModuleVaultClientProxy>>()));
 
         // gRPC services, each also injectable as its concrete type.
         services.AddSingleton<LicenseGatingInterceptor>();
@@ -167,6 +172,8 @@ public static class Program
         services.AddSingleton<AccessServiceImpl>();
         services.AddSingleton<WorkflowServiceImpl>();
         services.AddSingleton<LicenseServiceImpl>();
+        services.AddSingleton<ModuleManagerServiceImpl>();
+        services.AddSingleton<IModuleOperationExecutor>(sp => sp.GetRequiredService<ModuleManagerServiceImpl>());
 
         // Background workers.
         services.AddHostedService<NodeRegistrationService>();
@@ -194,6 +201,7 @@ public static class Program
         MapGrpc<WorkflowServiceImpl>(app, config, "workflow-service");
         MapGrpc<AccessServiceImpl>(app, config, "access-service");
         MapGrpc<LicenseServiceImpl>(app, config, "license-service");
+        MapGrpc<ModuleManagerServiceImpl>(app, config, "module-manager-service");
         return app;
     }
 
