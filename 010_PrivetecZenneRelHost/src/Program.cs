@@ -151,6 +151,14 @@ public static class Program
         services.AddSingleton<BreakGlassAccountService>();
         services.AddSingleton<PolicyEvaluationEngine>();
         services.AddSingleton<RiskScoringService>();
+        services.AddSingleton<ITimeValidationService, TimeValidationService>();
+        services.AddSingleton<CredentialRotationService>();
+        // The AI provider, only when configured: without it risk scoring stays rule-based.
+        if (config.Ai.Enabled)
+        {
+            services.AddSingleton<IAiProvider, HttpAiProvider>();
+            services.AddHostedService<EmbeddingWorker>();
+        }
         services.AddSingleton<ModuleProcessRegistry>();
         // The vault proxy serves ModuleManagerServiceImpl the "dra" and "pa" accounts of any tenant.
         services.AddSingleton<IModuleCredentialService>(sp => new ModuleVaultClientProxy(
@@ -167,6 +175,7 @@ public static class Program
         services.AddSingleton<AccessServiceImpl>();
         services.AddSingleton<Privetec.ZenneRel.V1.AccessService.AccessServiceBase>(sp => sp.GetRequiredService<AccessServiceImpl>());
         services.AddSingleton<WorkflowServiceImpl>();
+        services.AddSingleton<LicenseServiceImpl>();
         services.AddSingleton<ModuleManagerServiceImpl>();
         services.AddSingleton<IModuleOperationExecutor>(sp => sp.GetRequiredService<ModuleManagerServiceImpl>());
         services.AddSingleton<NotifServiceImpl>();
@@ -180,6 +189,7 @@ public static class Program
         services.AddHostedService<OutboxProcessor>();
         services.AddHostedService<GrantExpiryNotificationService>();
         services.AddHostedService<HaAgentService>();
+        services.AddHostedService<CredentialRotationScheduler>();
 
         // REST.
         services.AddControllers().AddApplicationPart(typeof(ResourcesController).Assembly);
@@ -197,6 +207,7 @@ public static class Program
         MapGrpc<SessionRecordingServiceImpl>(app, config, "session-recording-service");
         MapGrpc<WorkflowServiceImpl>(app, config, "workflow-service");
         MapGrpc<AccessServiceImpl>(app, config, "access-service");
+        MapGrpc<LicenseServiceImpl>(app, config, "license-service");
         MapGrpc<ModuleManagerServiceImpl>(app, config, "module-manager-service");
         MapGrpc<NotifServiceImpl>(app, config, "notification-service");
         return app;
