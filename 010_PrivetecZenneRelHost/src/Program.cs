@@ -11,6 +11,7 @@ using Privetec.ZenneRel.Infrastructure.Configuration;
 using Privetec.ZenneRel.Infrastructure.Security;
 using Privetec.ZenneRel.Services;
 using Privetec.ZenneRel.Services.Api;
+using Privetec.ZenneRel.Services.Diagnostics;
 using Privetec.ZenneRel.Services.HaManager;
 using Serilog;
 
@@ -27,6 +28,15 @@ public static class Program
 
     public static async Task<int> Main(string[] args)
     {
+        // `zennerel diagnose [--json]`: the health-check diagnostic over this node's config, then exit.
+        if (args.FirstOrDefault() == "diagnose")
+        {
+            using var logs = LoggerFactory.Create(b => b.AddConsole(o => o.LogToStandardErrorThreshold = LogLevel.Trace));
+            var engine = new DiagnosticEngine(new ZenneRelConfigLoader(logs.CreateLogger<ZenneRelConfigLoader>()).Load(), logs.CreateLogger<DiagnosticEngine>());
+            await DiagnosticCli.RunAsync(engine, args.Contains("--json"), CancellationToken.None);
+            return 0;
+        }
+
         var preflight = await HostBootstrapper.RunPreflightAsync(args);
         if (!preflight.IsSuccess)
         {
@@ -145,6 +155,7 @@ public static class Program
         services.AddSingleton<PreAuthStore>();
         services.AddSingleton<ILeaderElectionService, LeaderElectionService>();
         services.AddSingleton<ClusterSafetyService>();
+        services.AddSingleton<VipFailoverService>();
         services.AddSingleton<BreakGlassAccountService>();
         services.AddSingleton<PolicyEvaluationEngine>();
         services.AddSingleton<RiskScoringService>();
@@ -163,6 +174,7 @@ public static class Program
         services.AddHostedService<UsmsPeriodicValidator>();
         services.AddHostedService<RevokeExpiredGrantsScheduler>();
         services.AddHostedService<HaAgentService>();
+        services.AddHostedService(sp => sp.GetRequiredService<VipFailoverService>());
 
         // REST.
         services.AddControllers().AddApplicationPart(typeof(ResourcesController).Assembly);
