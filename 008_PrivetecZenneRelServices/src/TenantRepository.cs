@@ -66,10 +66,17 @@ public sealed class TenantRepository : ITenantRepository
         await db.SaveChangesAsync(ct);
     }
 
+    /// <summary>
+    /// Copies the descriptive fields only; the status goes through <see cref="UpdateStatusAsync"/>,
+    /// so a caller holding an older copy of the row does not undo a status change.
+    /// </summary>
     public async Task UpdateAsync(SysTenant tenant, CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextAsync(ct);
-        db.SysTenants.Update(tenant);
+        var existing = await db.SysTenants.FirstOrDefaultAsync(t => t.Id == tenant.Id && t.DeletedAt == null, ct);
+        if (existing is null) return;
+        existing.DisplayName = tenant.DisplayName;
+        existing.ContactEmail = tenant.ContactEmail;
         await db.SaveChangesAsync(ct);
     }
 

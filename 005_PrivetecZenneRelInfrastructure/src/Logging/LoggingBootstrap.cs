@@ -56,7 +56,7 @@ public static class LoggingBootstrap
             .Filter.ByExcluding(IsAuthEvent)
             .Filter.ByExcluding(IsSecurityEvent)
             .WriteTo.File(
-                path: Path.Combine(logBase, "system", "system-.log"),
+                path: Path.Combine(logBase, "zennerel-.log"),
                 formatter: new CompactJsonFormatter(),
                 rollingInterval: RollingInterval.Day,
                 fileSizeLimitBytes: 1_073_741_824,
@@ -67,7 +67,7 @@ public static class LoggingBootstrap
         loggerConfig.WriteTo.Logger(lc => lc
             .Filter.ByIncludingOnly(IsAuditEvent)
             .WriteTo.File(
-                path: Path.Combine(logBase, "audit", "audit-.log"),
+                path: Path.Combine(logBase, "zennerel-audit-.log"),
                 formatter: new CompactJsonFormatter(),
                 rollingInterval: RollingInterval.Day,
                 fileSizeLimitBytes: 1_073_741_824,
@@ -78,7 +78,7 @@ public static class LoggingBootstrap
         loggerConfig.WriteTo.Logger(lc => lc
             .Filter.ByIncludingOnly(IsAuthEvent)
             .WriteTo.File(
-                path: Path.Combine(logBase, "auth", "auth-.log"),
+                path: Path.Combine(logBase, "zennerel-auth-.log"),
                 formatter: new CompactJsonFormatter(),
                 rollingInterval: RollingInterval.Day,
                 fileSizeLimitBytes: 1_073_741_824,
@@ -89,7 +89,7 @@ public static class LoggingBootstrap
         loggerConfig.WriteTo.Logger(lc => lc
             .Filter.ByIncludingOnly(IsSecurityEvent)
             .WriteTo.File(
-                path: Path.Combine(logBase, "security", "security-.log"),
+                path: Path.Combine(logBase, "zennerel-security-.log"),
                 formatter: new CompactJsonFormatter(),
                 rollingInterval: RollingInterval.Day,
                 fileSizeLimitBytes: 1_073_741_824,

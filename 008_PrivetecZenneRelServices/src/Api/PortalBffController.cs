@@ -611,12 +611,8 @@ public sealed class PortalBffController : ControllerBase
         });
     }
 
-    private static string GetConfigPath()
-    {
-        return OperatingSystem.IsWindows()
-            ? @"C:\ProgramData\Privetec\ZENNEREL\zennerel.config"
-            : "/etc/zennerel/zennerel.config";
-    }
+    // The file the server loaded its configuration from (ZENNEREL_CONFIG_PATH, else the OS default).
+    private static string GetConfigPath() => Privetec.ZenneRel.Infrastructure.Configuration.ZenneRelConfigLoader.ResolveConfigPath();
 
     private static JsonDocument? LoadConfig()
     {

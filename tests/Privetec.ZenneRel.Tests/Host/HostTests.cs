@@ -1,6 +1,4 @@
-using System.Net;
 using System.Net.Http.Json;
-using System.Net.Sockets;
 using System.Text.Json;
 using Grpc.Net.Client;
 using Microsoft.EntityFrameworkCore;
@@ -20,34 +18,12 @@ public sealed class ProcessEnvironmentCollection;
 [Collection("ProcessEnvironment")]
 public sealed class HostTests(PgDatabase pg) : IClassFixture<PgDatabase>
 {
-    /// <summary>A base port with the twelve gRPC ports above it free on 127.0.0.1.</summary>
-    private static int FreeGrpcPortBase()
-    {
-        for (var attempt = 0; ; attempt++)
-        {
-            var basePort = Random.Shared.Next(20000, 40000);
-            var listeners = new List<TcpListener>();
-            try
-            {
-                for (var i = 0; i < 12; i++)
-                {
-                    var l = new TcpListener(IPAddress.Loopback, basePort + i);
-                    l.Start();
-                    listeners.Add(l);
-                }
-                return basePort;
-            }
-            catch (SocketException) when (attempt < 20) { }
-            finally { listeners.ForEach(l => l.Stop()); }
-        }
-    }
-
     [Fact]
     public async Task Server_runs_its_preflight_then_answers_the_ping_and_a_grpc_health_call()
     {
         var dir = Directory.CreateTempSubdirectory("zennerel-host-").FullName;
         var certs = SelfSignedCertificateGenerator.Generate("node-t", Path.Combine(dir, "certs"));
-        var grpcBase = FreeGrpcPortBase();
+        var grpcBase = RunningServer.FreeGrpcPortBase();
         var configPath = Path.Combine(dir, "zennerel.config");
         File.WriteAllText(configPath, JsonSerializer.Serialize(new
         {
