@@ -6,6 +6,8 @@ using Privetec.ZenneRel.Infrastructure.Configuration;
 using Privetec.ZenneRel.Infrastructure.Security;
 using Privetec.ZenneRel.V1;
 
+using static Privetec.ZenneRel.Services.GrpcCallHelpers;
+
 namespace Privetec.ZenneRel.Services;
 
 /// <summary>
@@ -317,8 +319,6 @@ public sealed class AuthServiceImpl(
     }
 
     // ── Helpers ─────────────────────────────────────────────────────────────
-
-    private static string TenantOf(string? tenantId) => string.IsNullOrEmpty(tenantId) ? "default" : tenantId;
 
     private static string Reason(string reason) => string.IsNullOrWhiteSpace(reason) ? "revoked" : reason;
 

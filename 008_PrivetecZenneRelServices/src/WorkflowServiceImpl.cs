@@ -3,6 +3,8 @@ using Grpc.Core;
 using Privetec.ZenneRel.Data.Entities.Tenant;
 using Privetec.ZenneRel.V1;
 
+using static Privetec.ZenneRel.Services.GrpcCallHelpers;
+
 namespace Privetec.ZenneRel.Services;
 
 /// <summary>
@@ -229,19 +231,6 @@ public sealed class WorkflowServiceImpl(
     }
 
     // ── Helpers ─────────────────────────────────────────────────────────────
-
-    private static string TenantOf(string? tenantId) => string.IsNullOrEmpty(tenantId) ? "default" : tenantId;
-
-    private static (int PageSize, int Offset) PageOf(PageRequest? page)
-    {
-        int.TryParse(page?.PageToken, out var offset);
-        return (Math.Clamp(page?.PageSize > 0 ? page.PageSize : 50, 1, 100), Math.Max(offset, 0));
-    }
-
-    private static PageResponse NextPage(int count, int pageSize, int offset) =>
-        new() { NextPageToken = count == pageSize ? (offset + pageSize).ToString() : string.Empty };
-
-    private static Timestamp? Time(DateTime? at) => at is { } value ? Timestamp.FromDateTime(value.ToUniversalTime()) : null;
 
     /// <summary>The stored statuses are the contract's names in lower case ("pending", "approved", ...).</summary>
     private static T ParseStatus<T>(string status) where T : struct, System.Enum =>
