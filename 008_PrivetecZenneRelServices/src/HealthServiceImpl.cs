@@ -22,7 +22,7 @@ public sealed class HealthServiceImpl(
     /// <summary>
     /// Service → port-offset map (0-11).
     /// </summary>
-    private static readonly IReadOnlyList<(string Name, int Offset)> _serviceOffsets =
+    public static readonly IReadOnlyList<(string Name, int Offset)> ServiceOffsets =
     [
         ("auth-service", 0),
         ("vault-service", 1),
@@ -67,7 +67,7 @@ public sealed class HealthServiceImpl(
 
         // Probes run one at a time, so twelve unreachable ports with the 2-second timeout can take
         // about 24 seconds.
-        foreach (var (name, offset) in _serviceOffsets)
+        foreach (var (name, offset) in ServiceOffsets)
         {
             // Each service listens at GrpcPortBase plus its offset; with base 50000 the audit
             // service is probed on 50004.
@@ -298,7 +298,7 @@ public sealed class HealthServiceImpl(
     /// <summary>Resolve a service name to its port offset. Returns 7 (health) as fallback.</summary>
     private static int GetPortOffset(string serviceName)
     {
-        foreach (var (name, offset) in _serviceOffsets)
+        foreach (var (name, offset) in ServiceOffsets)
         {
             if (string.Equals(name, serviceName, StringComparison.OrdinalIgnoreCase))
                 return offset;

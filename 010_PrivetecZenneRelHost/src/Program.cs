@@ -60,8 +60,8 @@ public static class Program
         builder.WebHost.ConfigureKestrel(kestrel =>
         {
             kestrel.Listen(listen, RestPort);
-            // Twelve gRPC ports from GrpcPortBase, in HealthServiceImpl's offset order; gRPC needs HTTP/2.
-            for (var offset = 0; offset < GrpcPorts.Length; offset++)
+            // One gRPC port per service, GrpcPortBase plus HealthServiceImpl's offset; gRPC needs HTTP/2.
+            foreach (var (_, offset) in HealthServiceImpl.ServiceOffsets)
                 kestrel.Listen(listen, config.Node.GrpcPortBase + offset, o => o.Protocols = HttpProtocols.Http2);
         });
 
@@ -225,16 +225,10 @@ public static class Program
         return app;
     }
 
-    /// <summary>The gRPC services in port-offset order (HealthServiceImpl's map).</summary>
-    private static readonly string[] GrpcPorts =
-    [
-        "auth-service", "vault-service", "workflow-service", "access-service", "audit-service",
-        "module-manager-service", "session-recording-service", "health-service", "license-service",
-        "notification-service", "update-service", "msp-service",
-    ];
-
+    /// <summary>Serves the gRPC service on its own port: GrpcPortBase plus its offset in HealthServiceImpl's map.</summary>
     private static void MapGrpc<TService>(WebApplication app, ZenneRelConfig config, string name) where TService : class =>
-        app.MapGrpcService<TService>().RequireHost($"*:{config.Node.GrpcPortBase + Array.IndexOf(GrpcPorts, name)}");
+        app.MapGrpcService<TService>().RequireHost(
+            $"*:{config.Node.GrpcPortBase + HealthServiceImpl.ServiceOffsets.Single(s => s.Name == name).Offset}");
 
     /// <summary>
     /// The vendor's licence public key, embedded in Privetec.ZenneRel.Core. That assembly is not
