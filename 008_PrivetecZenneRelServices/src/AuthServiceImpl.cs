@@ -66,13 +66,14 @@ public sealed class AuthServiceImpl(
             };
         }
 
+        // The right password clears the failure count; StartSessionAsync saves the user with it.
         user!.FailedLoginCount = 0;
         user.LockoutUntil = null;
-        await users.UpdateUserAsync(user, tenantId, ct);
 
         // A verified method means the password alone is not enough.
         if ((await mfa.GetVerifiedMfaMethodsAsync(user.Id, tenantId, ct)).Count > 0)
         {
+            await users.UpdateUserAsync(user, tenantId, ct);
             var preAuthToken = await preAuth.IssueAsync(user.Id, tenantId, request.IpAddress, ct);
             return new AuthenticateResponse { Status = ZenneRelStatus.Ok, MfaRequired = true, PreAuthToken = preAuthToken };
         }
