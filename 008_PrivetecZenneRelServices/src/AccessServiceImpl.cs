@@ -18,6 +18,7 @@ public sealed class AccessServiceImpl(
     IAccessRepository grants,
     ISessionRepository sessions,
     IResourceRepository resources,
+    IAuditWriter audit,
     ILogger<AccessServiceImpl> logger,
     IModuleOperationExecutor? modules = null) : AccessService.AccessServiceBase
 {
@@ -83,6 +84,8 @@ public sealed class AccessServiceImpl(
         }
         await grants.UpdateGrantAsync(grant, tenantId, ct);
         logger.LogInformation("Grant {GrantId} on {Resource} for user {UserId}: {Status}.", grant.Id, resource.DisplayName, userId, grant.Status);
+        await audit.WriteAuditAsync(tenantId, "access_grant", "ACCESS_GRANTED", ActorDisplay(request.Actor), grant.Status == "active" ? "success" : "failure",
+            ActorId(request.Actor), resource.Id, resource.DisplayName, grant.Id, detail: $"user={userId} until={grant.ExpiresAt:O} {result.ErrorDetail}".TrimEnd(), ct: ct);
 
         return new ProvisionAccessResponse
         {
@@ -178,6 +181,8 @@ public sealed class AccessServiceImpl(
             TargetHost = grant.Resource?.ConnectionTarget ?? string.Empty,
         };
         await sessions.CreateSessionAsync(session, tenantId, ct);
+        await audit.WriteAuditAsync(tenantId, "access_grant", "SESSION_INITIATED", ActorDisplay(request.Actor), "success", grant.UserId,
+            grant.ResourceId, grant.Resource?.DisplayName, grant.Id, session.Id, $"{sessionType} to {session.TargetHost}", ipAddress: request.ClientIp, ct: ct);
         return new InitiateSessionResponse { Status = ZenneRelStatus.Ok, SessionId = session.Id.ToString() };
     }
 
@@ -239,6 +244,8 @@ public sealed class AccessServiceImpl(
         grant.ProvisionAttempts++;
         var result = await RunModuleAsync(ModuleOperationType.ModuleOpRevokeAccess, grant, resource, actor, tenantId, context);
         grant.ProvisioningActionLog = AppendLog(grant.ProvisioningActionLog, "revoke", result);
+        await audit.WriteAuditAsync(tenantId, "access_revoke", "ACCESS_REVOKED", ActorDisplay(actor), result.Status == ZenneRelStatus.Ok ? "success" : "failure",
+            ActorId(actor), grant.ResourceId, resource?.DisplayName, grant.Id, detail: $"{endStatus}: {reason} {result.ErrorDetail}".TrimEnd(), ct: ct);
         if (result.Status != ZenneRelStatus.Ok)
         {
             grant.Status = "revoke_failed";

@@ -84,6 +84,9 @@ public sealed class AuditWriter : IAuditWriter
             // The record is stored before any notification or SIEM step runs. If storing throws,
             // neither of them happens, and the catch below only logs the error.
             await _repo.AddAuditLogAsync(entry, tenantId, ct);
+            // The Category property sends the line to the audit log file (LoggingBootstrap).
+            _logger.LogInformation("{Category} {Action} ({AuditCategory}) by {Actor} on {Resource}: {Result} {Detail} tenant={TenantId}",
+                "AUDIT", action, category, actorDisplay, resourceDisplay ?? resourceId?.ToString(), result, detail, tenantId);
 
             // Map audit actions to notification alert types.
             if (_dispatcher is not null && ActionToAlertType.TryGetValue(action, out var alertKind))
@@ -139,6 +142,8 @@ public sealed class AuditWriter : IAuditWriter
             };
 
             await _repo.AddAuthLogAsync(entry, tenantId, ct);
+            _logger.LogInformation("{Category} {EventType} user={UserId} {Username} from {IpAddress}: {Detail} tenant={TenantId}",
+                "AUTH", eventType, userId, usernameAttempted, ipAddress, detail, tenantId);
         }
         catch (Exception ex)
         {
@@ -175,6 +180,8 @@ public sealed class AuditWriter : IAuditWriter
             };
 
             await _repo.AddSecurityLogAsync(entry, tenantId, ct);
+            _logger.LogInformation("{Category} {EventType} ({Severity}) {EntityType}/{EntityId}: {Detail} tenant={TenantId}",
+                "SECURITY", eventType, severity, affectedEntityType, affectedEntityId, detail, tenantId);
 
             // Alert-required entries: dispatch via notification dispatcher.
             if (alertRequired && _dispatcher is not null)

@@ -3,11 +3,17 @@ using Privetec.ZenneRel.V1;
 
 namespace Privetec.ZenneRel.Services;
 
-/// <summary>What the gRPC service implementations share: the caller's tenant, paging and timestamps.</summary>
+/// <summary>What the gRPC service implementations share: the caller's tenant and name, paging and timestamps.</summary>
 internal static class GrpcCallHelpers
 {
     /// <summary>An empty tenant id means the single-tenant "default".</summary>
     public static string TenantOf(string? tenantId) => string.IsNullOrEmpty(tenantId) ? "default" : tenantId;
+
+    /// <summary>The actor as the audit log names it: the display name, else the user id, else "system".</summary>
+    public static string ActorDisplay(ActorContext? actor) =>
+        actor is { DisplayName.Length: > 0 } ? actor.DisplayName : actor is { UserId.Length: > 0 } ? actor.UserId : "system";
+
+    public static Guid? ActorId(ActorContext? actor) => Guid.TryParse(actor?.UserId, out var id) ? id : null;
 
     /// <summary>The page token is the offset; the page size defaults to 50 and is clamped to 1..100.</summary>
     public static (int PageSize, int Offset) PageOf(PageRequest? page)

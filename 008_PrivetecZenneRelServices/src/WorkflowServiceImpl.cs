@@ -21,6 +21,7 @@ public sealed class WorkflowServiceImpl(
     PolicyEvaluationEngine policy,
     RiskScoringService risk,
     AccessServiceImpl access,
+    IAuditWriter audit,
     ILogger<WorkflowServiceImpl> logger) : WorkflowService.WorkflowServiceBase
 {
     private const string AdminRole = "pam_admin";
@@ -38,6 +39,7 @@ public sealed class WorkflowServiceImpl(
 
         var now = DateTime.UtcNow;
         var items = new List<WfRequestItem>();
+        var names = new Dictionary<Guid, string>();
         foreach (var input in request.Items)
         {
             var resource = Guid.TryParse(input.ResourceId, out var resourceId) ? await resources.GetResourceAsync(resourceId, tenantId, ct) : null;
@@ -57,6 +59,7 @@ public sealed class WorkflowServiceImpl(
                 Justification = request.Justification,
                 RequestedAt = now,
             }, ct);
+            names[resource.Id] = resource.DisplayName;
             logger.LogInformation("Access to {Resource} for {Minutes} min: {Decision} ({Reason}), risk {Score} ({Level}).",
                 resource.DisplayName, input.DurationMinutes, decision.Decision, decision.Reason, score.Score, score.Level);
             items.Add(new WfRequestItem
@@ -85,6 +88,9 @@ public sealed class WorkflowServiceImpl(
         };
         await workflow.CreateRequestAsync(wfRequest, items, tenantId, ct);
         logger.LogInformation("Request {RequestNumber} submitted by {UserId}: {Status}.", wfRequest.RequestNumber, requestorId, wfRequest.Status);
+        foreach (var item in items)
+            await audit.WriteAuditAsync(tenantId, "access_request", "REQUEST_SUBMITTED", ActorDisplay(request.Actor), "success", requestorId,
+                item.ResourceId, names[item.ResourceId], detail: $"{wfRequest.RequestNumber}: {item.DurationMinutes} min", ct: ct);
 
         var status = ZenneRelStatus.Ok;
         foreach (var item in items.Where(i => i.Status == "approved"))
@@ -156,7 +162,7 @@ public sealed class WorkflowServiceImpl(
 
         var approverId = Guid.Parse(request.Actor.UserId);
         var given = await approvals.GetApprovalsForRequestAsync(wfRequest!.Id, tenantId, ct);
-        foreach (var (item, evaluation) in items)
+        foreach (var (item, evaluation, resource) in items)
         {
             await approvals.CreateApprovalAsync(new WfApproval
             {
@@ -169,6 +175,8 @@ public sealed class WorkflowServiceImpl(
                 DurationOverrideMinutes = request.DurationOverrideMinutes > 0 ? request.DurationOverrideMinutes : null,
                 DecidedAt = DateTime.UtcNow,
             }, tenantId, ct);
+            await audit.WriteAuditAsync(tenantId, "approval", "APPROVAL_GRANTED", ActorDisplay(request.Actor), "success", approverId,
+                item.ResourceId, resource.DisplayName, detail: wfRequest.RequestNumber, ct: ct);
 
             // Each approver counts once towards the number the policy requires.
             var approvers = given.Where(a => a.RequestItemId == item.Id && a.Decision == "approved")
@@ -197,7 +205,7 @@ public sealed class WorkflowServiceImpl(
             return new DenyRequestResponse { Status = status };
 
         var reason = string.IsNullOrEmpty(request.DenialReason) ? null : request.DenialReason;
-        foreach (var (item, _) in items)
+        foreach (var (item, _, resource) in items)
         {
             await approvals.CreateApprovalAsync(new WfApproval
             {
@@ -209,6 +217,8 @@ public sealed class WorkflowServiceImpl(
                 Comments = reason,
                 DecidedAt = DateTime.UtcNow,
             }, tenantId, ct);
+            await audit.WriteAuditAsync(tenantId, "approval", "APPROVAL_REJECTED", ActorDisplay(request.Actor), "success", ActorId(request.Actor),
+                item.ResourceId, resource.DisplayName, detail: $"{wfRequest.RequestNumber}: {reason}", ct: ct);
             item.Status = "denied";
             item.DenialReason = reason;
             await workflow.UpdateRequestItemAsync(item, tenantId, ct);
@@ -257,7 +267,7 @@ public sealed class WorkflowServiceImpl(
     /// The pending items of a pending request (the one named, or all) with the policy that governs
     /// each, when the actor may decide every one of them. The requestor never decides their own request.
     /// </summary>
-    private async Task<(ZenneRelStatus Status, WfRequest? Request, List<(WfRequestItem Item, PolicyEvaluationResult Policy)> Items)> DecidableItemsAsync(
+    private async Task<(ZenneRelStatus Status, WfRequest? Request, List<(WfRequestItem Item, PolicyEvaluationResult Policy, ResResource Resource)> Items)> DecidableItemsAsync(
         ActorContext? actor, string requestIdText, string itemIdText, string tenantId, CancellationToken ct)
     {
         if (actor is null || !Guid.TryParse(actor.UserId, out var approverId) || !Guid.TryParse(requestIdText, out var requestId))
@@ -277,7 +287,7 @@ public sealed class WorkflowServiceImpl(
 
         // The policy as it applies to the requestor, whose own roles did not auto-approve the item.
         var requestor = new ActorContext { TenantId = tenantId, UserId = wfRequest.RequestorId.ToString() };
-        var decidable = new List<(WfRequestItem, PolicyEvaluationResult)>();
+        var decidable = new List<(WfRequestItem, PolicyEvaluationResult, ResResource)>();
         foreach (var item in items)
         {
             var resource = await resources.GetResourceAsync(item.ResourceId, tenantId, ct);
@@ -286,7 +296,7 @@ public sealed class WorkflowServiceImpl(
             var evaluation = await policy.EvaluateAsync(resource, item.DurationMinutes, requestor, tenantId, ct);
             if (!MayDecide(actor, approverId, evaluation.Rules))
                 return (ZenneRelStatus.PermissionDenied, wfRequest, []);
-            decidable.Add((item, evaluation));
+            decidable.Add((item, evaluation, resource));
         }
         return (ZenneRelStatus.Ok, wfRequest, decidable);
     }

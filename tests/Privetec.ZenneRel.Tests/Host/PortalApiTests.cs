@@ -130,4 +130,26 @@ public sealed class PortalApiTests(RunningServer server) : IClassFixture<Running
         Assert.Equal(HttpStatusCode.OK, (await admin.DeleteAsync("/portal/siem/targets/0")).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await admin.DeleteAsync("/portal/siem/targets/0")).StatusCode);
     }
+
+    [Fact]
+    public async Task A_submitted_request_lands_in_the_audit_log_file_and_a_login_in_the_auth_log_file()
+    {
+        using var admin = await server.LoginAsync("admin", RunningServer.AdminPassword);
+        var name = "audited-" + Guid.NewGuid().ToString("N")[..8];
+        var resource = await JsonAsync(await admin.PostAsJsonAsync("/api/v1/resources", new
+        {
+            displayName = name, resourceType = "database", moduleId = "sample.recording", connectionTarget = "db02:5432", criticalityTier = 2,
+        }), HttpStatusCode.Created);
+        using var bob = await server.LoginAsync("bob", RunningServer.BobPassword);
+        await JsonAsync(await bob.PostAsJsonAsync("/api/v1/requests", new
+        {
+            items = new[] { new { resourceId = resource.GetProperty("resourceId").GetString(), durationMinutes = 30 } }, justification = "patching",
+        }), HttpStatusCode.Created);
+
+        var audit = await JsonAsync(await admin.GetAsync($"/portal/logs?logType=audit&search={name}"));
+        Assert.Equal("REQUEST_SUBMITTED", Assert.Single(audit.GetProperty("entries").EnumerateArray()).GetProperty("Action").GetString());
+        using var zip = new ZipArchive(await (await admin.GetAsync("/portal/logs/download")).Content.ReadAsStreamAsync());
+        var authLog = zip.Entries.Where(e => e.Name.StartsWith("zennerel-auth-")).OrderBy(e => e.Name).Last();
+        Assert.Contains("\"Username\":\"bob\"", new StreamReader(authLog.Open()).ReadToEnd());
+    }
 }

@@ -4,6 +4,7 @@ using Grpc.Core;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Privetec.ZenneRel.Data.Entities.Tenant;
+using Privetec.ZenneRel.Infrastructure.Configuration;
 using Privetec.ZenneRel.Services;
 using Privetec.ZenneRel.Services.Api;
 using Privetec.ZenneRel.Tests.Data;
@@ -22,15 +23,17 @@ public sealed class WorkflowAccessTests : IClassFixture<MigratedDatabase>
     private readonly FakeModuleHost _modules = new();
     private readonly AccessServiceImpl _access;
     private readonly WorkflowServiceImpl _workflow;
+    private readonly AuditWriter _audit;
 
     public WorkflowAccessTests(MigratedDatabase db)
     {
         _db = db;
         _users = new UserRepository(db.Tenant, NullLogger<UserRepository>.Instance);
+        _audit = new AuditWriter(new AuditRepository(db.Tenant), new NodeConfig(), null!, NullLogger<AuditWriter>.Instance);
         _access = AccessService(_modules);
         _workflow = new WorkflowServiceImpl(new WorkflowRepository(db.Tenant), new ApprovalRepository(db.Tenant), new ResourceRepository(db.Tenant),
             new PolicyEvaluationEngine(new ApprovalRepository(db.Tenant), NullLogger<PolicyEvaluationEngine>.Instance),
-            new RiskScoringService(NullLogger<RiskScoringService>.Instance), _access, NullLogger<WorkflowServiceImpl>.Instance);
+            new RiskScoringService(NullLogger<RiskScoringService>.Instance), _access, _audit, NullLogger<WorkflowServiceImpl>.Instance);
     }
 
     /// <summary>Stands in for the module host: records each operation and answers as told.</summary>
@@ -50,7 +53,7 @@ public sealed class WorkflowAccessTests : IClassFixture<MigratedDatabase>
 
     private AccessServiceImpl AccessService(IModuleOperationExecutor? modules) =>
         new(new AccessRepository(_db.Tenant), new SessionRepository(_db.Tenant), new ResourceRepository(_db.Tenant),
-            NullLogger<AccessServiceImpl>.Instance, modules);
+            _audit, NullLogger<AccessServiceImpl>.Instance, modules);
 
     private async Task<PamUser> CreateUserAsync(params string[] roles)
     {
@@ -98,6 +101,16 @@ public sealed class WorkflowAccessTests : IClassFixture<MigratedDatabase>
         return Assert.Single(list, g => g.ResourceId == resource.Id.ToString());
     }
 
+    /// <summary>The resource's entries in the audit log, oldest first, as an audit reviewer queries them.</summary>
+    private async Task<List<AuditLogEntry>> AuditEntriesAsync(ResResource resource)
+    {
+        var audit = new AuditServiceImpl(new AuditRepository(_db.Tenant), new AuditQueryRepository(_db.Tenant), new NodeConfig(), NullLogger<AuditServiceImpl>.Instance, _audit);
+        return [.. (await audit.QueryAuditLog(new QueryAuditLogRequest
+        {
+            Actor = new ActorContext { TenantId = "default", Roles = { "audit_reviewer" } }, FilterResourceId = resource.Id.ToString(),
+        }, null!)).Entries.OrderBy(e => e.OccurredAt)];
+    }
+
     [Fact]
     public async Task A_request_is_approved_over_grpc_then_granted_by_the_module_and_revoked()
     {
@@ -127,6 +140,14 @@ public sealed class WorkflowAccessTests : IClassFixture<MigratedDatabase>
         var revoked = (await _access.GetGrant(new GetGrantRequest { Actor = Actor(approver), GrantId = grant.GrantId }, null!)).Grant;
         Assert.Equal((GrantStatus.Revoked, "done"), (revoked.Status, revoked.RevokeReason));
         Assert.Equal(2, JsonDocument.Parse(revoked.ProvisioningActionLog).RootElement.GetArrayLength());
+
+        // Each step is in the audit log, by its actor, on the resource.
+        var entries = await AuditEntriesAsync(resource);
+        Assert.Equal(
+            [("REQUEST_SUBMITTED", AuditCategory.AccessRequest, requestor.Id.ToString()), ("APPROVAL_GRANTED", AuditCategory.Approval, approver.Id.ToString()),
+             ("ACCESS_GRANTED", AuditCategory.AccessGrant, approver.Id.ToString()), ("ACCESS_REVOKED", AuditCategory.AccessRevoke, approver.Id.ToString())],
+            entries.Select(e => (e.Action, e.Category, e.ActorDisplay)));
+        Assert.All(entries, e => Assert.Equal((resource.DisplayName, AuditResult.Success), (e.ResourceDisplay, e.Result)));
     }
 
     [Fact]
@@ -231,6 +252,7 @@ public sealed class WorkflowAccessTests : IClassFixture<MigratedDatabase>
         var request = (await _workflow.GetRequest(new GetRequestRequest { Actor = Actor(requestor), RequestId = requestId }, null!)).Request;
         Assert.Equal((RequestStatus.Denied, RequestItemStatus.Denied, "not now"), (request.Status, request.Items.Single().Status, request.Items.Single().DenialReason));
         Assert.Empty(_modules.Calls);
+        Assert.Equal(["REQUEST_SUBMITTED", "APPROVAL_REJECTED"], (await AuditEntriesAsync(resource)).Select(e => e.Action));
     }
 
     [Fact]
