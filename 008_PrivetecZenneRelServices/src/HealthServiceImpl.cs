@@ -15,6 +15,7 @@ namespace Privetec.ZenneRel.Services;
 public sealed class HealthServiceImpl(
     ZenneRelConfig config,
     INodeRepository repo,
+    HaManager.HaControllerService ha,
     SchemaVersion schemaVersion,
     ILogger<HealthServiceImpl> logger
 ) : V1.HealthService.HealthServiceBase
@@ -38,20 +39,27 @@ public sealed class HealthServiceImpl(
         ("msp-service", 11),
     ];
 
-    public override Task<HeartbeatResponse> SendHeartbeat(
+    public override async Task<HeartbeatResponse> SendHeartbeat(
         HeartbeatRequest request,
         ServerCallContext context)
     {
         logger.LogDebug("Heartbeat received from node {NodeId} (role: {Role}).",
             request.NodeId, request.NodeRole);
 
-        return Task.FromResult(new HeartbeatResponse
+        // The sender's heartbeat is recorded; it is answered its stored role and maintenance state.
+        var ct = context?.CancellationToken ?? CancellationToken.None;
+        var node = Guid.TryParse(request.NodeId, out var nodeId) ? (await repo.GetAllActiveNodesAsync(ct)).FirstOrDefault(n => n.Id == nodeId) : null;
+        if (node is null)
+            return new HeartbeatResponse { Status = ZenneRelStatus.NotFound };
+        await repo.UpdateLastHeartbeatAsync(nodeId, DateTime.UtcNow, ct);
+
+        return new HeartbeatResponse
         {
             Status = ZenneRelStatus.Ok,
-            YourRole = NodeRole.Primary,
+            YourRole = RoleOf(node.NodeRole),
             ServerTimeUtc = Timestamp.FromDateTime(DateTime.UtcNow),
-            MaintenanceMode = false
-        });
+            MaintenanceMode = node.Status == "maintenance"
+        };
     }
 
     public override async Task<GetNodeHealthResponse> GetNodeHealth(
@@ -96,28 +104,29 @@ public sealed class HealthServiceImpl(
         };
     }
 
-    public override Task<GetClusterStateResponse> GetClusterState(
+    public override async Task<GetClusterStateResponse> GetClusterState(
         GetClusterStateRequest request,
         ServerCallContext context)
     {
-        // Only the local node is reported, always as primary with quorum achieved.
-        var localNode = new NodeSummary
+        // The active nodes of sys_nodes, with quorum as the HA controller reckons it from their heartbeats.
+        var overview = await ha.GetClusterOverviewAsync(context?.CancellationToken ?? CancellationToken.None);
+        var nodes = overview.Nodes.Select(n => new NodeSummary
         {
-            NodeId = DeterministicNodeId(config.Node.NodeName),
-            NodeName = config.Node.NodeName,
-            Hostname = Environment.MachineName,
-            NodeRole = NodeRole.Primary,
-            Status = "active",
-            LastHeartbeat = Timestamp.FromDateTime(DateTime.UtcNow)
-        };
+            NodeId = n.NodeId.ToString(),
+            NodeName = n.NodeName,
+            Hostname = n.Hostname,
+            NodeRole = RoleOf(n.Role),
+            Status = n.Status,
+            LastHeartbeat = GrpcCallHelpers.Time(n.LastHeartbeat)
+        }).ToList();
 
-        return Task.FromResult(new GetClusterStateResponse
+        return new GetClusterStateResponse
         {
             Status = ZenneRelStatus.Ok,
-            PrimaryNodeId = localNode.NodeId,
-            QuorumAchieved = true,
-            Nodes = { localNode }
-        });
+            PrimaryNodeId = nodes.FirstOrDefault(n => n.NodeRole == NodeRole.Primary)?.NodeId ?? string.Empty,
+            QuorumAchieved = overview.QuorumMet,
+            Nodes = { nodes }
+        };
     }
 
     public override async Task<RegisterNodeResponse> RegisterNode(
@@ -295,6 +304,10 @@ public sealed class HealthServiceImpl(
         }
     }
 
+    /// <summary>The stored role ("primary", "standby", "witness") as the contract names it; any other is unspecified.</summary>
+    private static NodeRole RoleOf(string role) =>
+        System.Enum.TryParse<NodeRole>(role, ignoreCase: true, out var value) ? value : NodeRole.Unspecified;
+
     /// <summary>Resolve a service name to its port offset. Returns 7 (health) as fallback.</summary>
     private static int GetPortOffset(string serviceName)
     {
@@ -304,14 +317,5 @@ public sealed class HealthServiceImpl(
                 return offset;
         }
         return 7;
-    }
-
-    /// <summary>Build a deterministic node id from node name (for leader display).</summary>
-    private static string DeterministicNodeId(string nodeName)
-    {
-        // The first 16 bytes of the SHA-256 hash of the name form the GUID, so the same node name
-        // always yields the same id.
-        var bytes = System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(nodeName));
-        return new Guid(bytes[..16]).ToString();
     }
 }

@@ -159,6 +159,7 @@ public static class Program
         services.AddSingleton<ILeaderElectionService, LeaderElectionService>();
         services.AddSingleton<ClusterSafetyService>();
         services.AddSingleton<VipFailoverService>();
+        services.AddSingleton<HaControllerService>();
         services.AddSingleton<BreakGlassAccountService>();
         services.AddSingleton<PolicyEvaluationEngine>();
         services.AddSingleton<RiskScoringService>();
