@@ -58,7 +58,7 @@ public sealed class ModuleTestHarness
         catch (Exception ex)
         {
             report.Results.Add(TestResult.Fail("Assembly Load", ex.Message));
-            return report; // Can't go further
+            return FinalizeReport(report); // Can't go further
         }
 
         report.ModuleId = module.ModuleId;

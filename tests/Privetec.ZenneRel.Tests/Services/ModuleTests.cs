@@ -138,4 +138,16 @@ public sealed class ModuleTests(MigratedDatabase db) : IClassFixture<MigratedDat
         Assert.Equal(2, File.ReadAllLines(Path.Combine(dir, "operations.log")).Length);
         Directory.Delete(dir, recursive: true);
     }
+
+    [Fact]
+    public async Task Test_harness_fails_a_file_that_is_not_a_module()
+    {
+        var file = Path.GetTempFileName();
+        File.WriteAllText(file, "not an assembly");
+
+        var report = await new ModuleTestHarness(NullLogger<ModuleTestHarness>.Instance).RunTestsAsync(file, "{}", CancellationToken.None);
+
+        Assert.Equal(("FAIL", 1, 1), (report.OverallResult, report.Failed, report.TotalTests));
+        File.Delete(file);
+    }
 }
