@@ -260,7 +260,7 @@ public sealed class AccessServiceImpl(
         if (endStatus == "revoked")
         {
             grant.RevokedAt = DateTime.UtcNow;
-            grant.RevokedBy = Guid.TryParse(actor?.UserId, out var by) ? by : null;
+            grant.RevokedBy = ActorId(actor);
             grant.RevokeReason = reason;
         }
         await grants.UpdateGrantAsync(grant, tenantId, ct);

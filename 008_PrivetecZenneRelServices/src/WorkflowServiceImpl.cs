@@ -204,6 +204,7 @@ public sealed class WorkflowServiceImpl(
         if (status != ZenneRelStatus.Ok)
             return new DenyRequestResponse { Status = status };
 
+        var approverId = Guid.Parse(request.Actor.UserId);
         var reason = string.IsNullOrEmpty(request.DenialReason) ? null : request.DenialReason;
         foreach (var (item, _, resource) in items)
         {
@@ -213,11 +214,11 @@ public sealed class WorkflowServiceImpl(
                 RequestId = wfRequest!.Id,
                 RequestItemId = item.Id,
                 Decision = "rejected",
-                ApproverId = Guid.Parse(request.Actor.UserId),
+                ApproverId = approverId,
                 Comments = reason,
                 DecidedAt = DateTime.UtcNow,
             }, tenantId, ct);
-            await audit.WriteAuditAsync(tenantId, "approval", "APPROVAL_REJECTED", ActorDisplay(request.Actor), "success", ActorId(request.Actor),
+            await audit.WriteAuditAsync(tenantId, "approval", "APPROVAL_REJECTED", ActorDisplay(request.Actor), "success", approverId,
                 item.ResourceId, resource.DisplayName, detail: $"{wfRequest.RequestNumber}: {reason}", ct: ct);
             item.Status = "denied";
             item.DenialReason = reason;
