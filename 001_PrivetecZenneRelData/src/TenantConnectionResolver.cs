@@ -59,16 +59,16 @@ public sealed class TenantConnectionResolver
             }
             catch (Exception ex)
             {
-                // Global DB may not be reachable or migrated yet — fall through to
-                // the global connection string rather than surfacing a confusing
-                // SQL error.
+                // The tenant may have its own database, so a failed or cancelled lookup
+                // is surfaced rather than routed to the global connection string.
                 _logger.LogWarning(ex,
-                    "TenantConnectionResolver could not query sys_tenants for tenant {TenantId}; " +
-                    "falling back to global connection string.", tenantId);
+                    "TenantConnectionResolver could not query sys_tenants for tenant {TenantId}.",
+                    tenantId);
+                throw;
             }
         }
 
-        // A missing tenant row and a failed query both end up here with the global string.
+        // A missing tenant row ends up here with the global string.
         var connectionString = raw
             ?? _config.Database.GlobalConnectionString;
 

@@ -70,5 +70,7 @@ public sealed class TenantContextTests(MigratedDatabase db) : IClassFixture<Migr
         Assert.Equal(db.ConnectionString, await resolver.GetConnectionStringAsync("gone"));
         Assert.Equal(db.ConnectionString, await resolver.GetConnectionStringAsync("unknown"));
         await Assert.ThrowsAsync<ArgumentException>(() => resolver.GetConnectionStringAsync(" "));
+        // A lookup that can't finish is not answered with the global string.
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => resolver.GetConnectionStringAsync("acme", new CancellationToken(true)));
     }
 }
