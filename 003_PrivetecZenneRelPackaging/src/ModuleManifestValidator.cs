@@ -60,7 +60,7 @@ public sealed class ModuleManifestValidator
             if (string.IsNullOrEmpty(manifest.PublisherType))    missing.Add("publisherType");
             if (string.IsNullOrEmpty(manifest.EntryAssembly))    missing.Add("entryAssembly");
             if (string.IsNullOrEmpty(manifest.EntryType))        missing.Add("entryType");
-            if (manifest.Capabilities.Count == 0)                missing.Add("capabilities");
+            if (manifest.Capabilities is null || manifest.Capabilities.Count == 0) missing.Add("capabilities");
 
             if (missing.Count > 0)
                 return (PackageValidationResult.Invalid($"Missing required manifest fields: {string.Join(", ", missing)}."), null);
