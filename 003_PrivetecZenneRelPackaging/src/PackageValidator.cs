@@ -80,6 +80,9 @@ public sealed class PackageValidator
                     $"manifest.json is not valid JSON: {ex.Message}");
             }
 
+            if (manifest.Components is null)
+                return PackageValidationResult.Invalid("manifest.json has no components list.");
+
             // --- Verify manifest.Checksum matches a recomputed value ---
             var expectedChecksum = PackageChecksumHelper.ComputeManifestChecksum(manifest);
             if (!string.Equals(manifest.Checksum, expectedChecksum, StringComparison.OrdinalIgnoreCase))
