@@ -61,7 +61,7 @@ public class Program
         // typos, falls through to SQL Server syntax.
         if (dbType == "postgresql")
         {
-            connectionString = $"Host={dbHost};Port={dbPort};Database={dbName};Username={dbUser};Password={dbPass}";
+            connectionString = $"Host={dbHost};Port={dbPort};Database={dbName};Username={dbUser};{PasswordPart(dbPass)}";
         }
         else
         {
@@ -69,7 +69,7 @@ public class Program
             // the default. For example, host "db01" with port 1433 gives "db01", and with port
             // 1444 gives "db01,1444".
             var serverPart = string.IsNullOrEmpty(dbPort) || dbPort == "1433" ? dbHost : $"{dbHost},{dbPort}";
-            connectionString = $"Server={serverPart};Database={dbName};User Id={dbUser};Password={dbPass};TrustServerCertificate=True;Connect Timeout=30";
+            connectionString = $"Server={serverPart};Database={dbName};User Id={dbUser};{PasswordPart(dbPass)};TrustServerCertificate=True;Connect Timeout=30";
         }
 
         Console.Write("Testing connection... ");
@@ -336,6 +336,13 @@ public class Program
                 "Privetec", "ZENNEREL", "zennerel.config");
         }
         return "/etc/zennerel/zennerel.config";
+    }
+
+    private static string PasswordPart(string password)
+    {
+        var sb = new System.Text.StringBuilder();
+        System.Data.Common.DbConnectionStringBuilder.AppendKeyValuePair(sb, "Password", password);
+        return sb.ToString();
     }
 
     /// <summary>
