@@ -224,10 +224,26 @@ public sealed class JwtSigningKeyManager : IJwtSigningKeyManager
 		else
 		{
 			EnsureKeyDirectory();
-			// The file is written before permissions are restricted, so it briefly carries default
-			// permissions.
-			await File.WriteAllBytesAsync(_keyFilePath, privateKeyBytes, ct);
-			SetRestrictivePermissions(_keyFilePath);
+			// The file is created owner-only where supported, and its permissions are restricted
+			// and confirmed before the key is written.
+			var fileOptions = new FileStreamOptions { Mode = FileMode.Create, Access = FileAccess.Write };
+			if (!OperatingSystem.IsWindows())
+			{
+				fileOptions.UnixCreateMode = UnixFileMode.UserRead | UnixFileMode.UserWrite;
+			}
+
+			await using (var stream = new FileStream(_keyFilePath, fileOptions))
+			{
+				SetRestrictivePermissions(_keyFilePath);
+				if (!OperatingSystem.IsWindows()
+					&& (File.GetUnixFileMode(_keyFilePath) & ~(UnixFileMode.UserRead | UnixFileMode.UserWrite)) != 0)
+				{
+					throw new UnauthorizedAccessException(
+						$"Could not restrict permissions on {_keyFilePath}.");
+				}
+
+				await stream.WriteAsync(privateKeyBytes, ct);
+			}
 			_logger.LogInformation(
 				"JWT signing key generated and saved to {Path}.", _keyFilePath);
 		}
