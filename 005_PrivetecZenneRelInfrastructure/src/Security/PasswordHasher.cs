@@ -58,12 +58,12 @@ public static class PasswordHasher
         if (password is null) throw new ArgumentNullException(nameof(password));
         if (storedHash is null) throw new ArgumentNullException(nameof(storedHash));
 
-        // The stored m, t and p are ignored here, so hashes made under different costs are checked
-        // with the current constants and will not match.
-        if (!TryParsePhcString(storedHash, out var salt, out var expectedHash, out _, out _, out _))
+        // The stored m, t and p are used here, so hashes made under earlier costs still verify
+        // and can then be flagged by NeedsRehash.
+        if (!TryParsePhcString(storedHash, out var salt, out var expectedHash, out var m, out var t, out var p))
             return false;
 
-        var computedHash = ComputeHash(Encoding.UTF8.GetBytes(password), salt);
+        var computedHash = ComputeHash(Encoding.UTF8.GetBytes(password), salt, m, t, p);
 
         // FixedTimeEquals returns false for unequal lengths without short-circuiting on byte mismatch
         return CryptographicOperations.FixedTimeEquals(computedHash, expectedHash);
@@ -93,6 +93,9 @@ public static class PasswordHasher
     // ── Hash computation ────────────────────────────────────────────────────
 
     private static byte[] ComputeHash(byte[] passwordBytes, byte[] salt)
+        => ComputeHash(passwordBytes, salt, MemorySize, Iterations, Parallelism);
+
+    private static byte[] ComputeHash(byte[] passwordBytes, byte[] salt, int m, int t, int p)
     {
         // Konscious rejects zero-length password inside the constructor.
         // Substitute a one-byte zero sentinel so an empty password doesn't throw.
@@ -102,9 +105,9 @@ public static class PasswordHasher
         using var argon2 = new Argon2id(safeBytes)
         {
             Salt = salt,
-            MemorySize = MemorySize,
-            Iterations = Iterations,
-            DegreeOfParallelism = Parallelism,
+            MemorySize = m,
+            Iterations = t,
+            DegreeOfParallelism = p,
         };
 
         return argon2.GetBytes(HashSize);

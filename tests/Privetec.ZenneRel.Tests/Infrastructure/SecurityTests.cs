@@ -21,6 +21,13 @@ public sealed class SecurityTests
         Assert.False(PasswordHasher.NeedsRehash(hash));
         Assert.True(PasswordHasher.NeedsRehash(hash.Replace("m=65536", "m=19456")));
         Assert.True(PasswordHasher.NeedsRehash("not a phc string"));
+
+        // A hash stored under other costs verifies with its own m, t and p.
+        var salt = new byte[16];
+        using var argon2 = new Konscious.Security.Cryptography.Argon2id(Encoding.UTF8.GetBytes("S3cret!pass"))
+            { Salt = salt, MemorySize = 19456, Iterations = 2, DegreeOfParallelism = 1 };
+        var older = $"$argon2id$v=19$m=19456,t=2,p=1${Convert.ToBase64String(salt).TrimEnd('=')}${Convert.ToBase64String(argon2.GetBytes(32)).TrimEnd('=')}";
+        Assert.True(PasswordHasher.VerifyPassword("S3cret!pass", older));
     }
 
     // RFC 6238 appendix B, SHA-1 seed; the 6-digit code is the last six digits of the 8-digit vector.
