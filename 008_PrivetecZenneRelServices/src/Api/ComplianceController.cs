@@ -143,7 +143,14 @@ public sealed class ComplianceController : ControllerBase
 
     private async Task AddAccessReviewAsync(ZipArchive archive, string tenantId, CancellationToken ct)
     {
-        var grants = await _access.GetActiveGrantsAsync(tenantId, 1000, 0, ct);
+        var grants = (await _access.GetActiveGrantsAsync(tenantId, 1000, 0, ct)).ToList();
+        var grantPage = grants.Count;
+        while (grantPage == 1000)
+        {
+            var next = await _access.GetActiveGrantsAsync(tenantId, 1000, grants.Count, ct);
+            grants.AddRange(next);
+            grantPage = next.Count;
+        }
         AddJsonEntry(archive, "02_access_review.json", new
         {
             Title = "Access Review",
@@ -154,7 +161,14 @@ public sealed class ComplianceController : ControllerBase
 
     private async Task AddCredentialAuditAsync(ZipArchive archive, string tenantId, CancellationToken ct)
     {
-        var entries = await _vault.GetAllEntriesAsync(tenantId, 1000, 0, ct);
+        var entries = (await _vault.GetAllEntriesAsync(tenantId, 1000, 0, ct)).ToList();
+        var entryPage = entries.Count;
+        while (entryPage == 1000)
+        {
+            var next = await _vault.GetAllEntriesAsync(tenantId, 1000, entries.Count, ct);
+            entries.AddRange(next);
+            entryPage = next.Count;
+        }
         AddJsonEntry(archive, "03_credential_audit.json", new
         {
             Title = "Credential Rotation Audit",
