@@ -468,12 +468,12 @@ public sealed class PortalBffController : ControllerBase
                         var root = doc.RootElement;
 
                         // Apply filters
-                        if (level is not null && root.TryGetProperty("@l", out var lv) && !lv.GetString()!.Equals(level, StringComparison.OrdinalIgnoreCase))
+                        if (level is not null && !(root.TryGetProperty("@l", out var lv) ? lv.GetString()! : "Information").Equals(level, StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }
 
-                        if (source is not null && root.TryGetProperty("SourceContext", out var sc) && !sc.GetString()!.Contains(source, StringComparison.OrdinalIgnoreCase))
+                        if (source is not null && (!root.TryGetProperty("SourceContext", out var sc) || !sc.GetString()!.Contains(source, StringComparison.OrdinalIgnoreCase)))
                         {
                             continue;
                         }

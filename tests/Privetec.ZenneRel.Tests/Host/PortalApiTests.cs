@@ -116,6 +116,9 @@ public sealed class PortalApiTests(RunningServer server) : IClassFixture<Running
         Assert.Contains(files.GetProperty("files").EnumerateArray(), f => f.GetProperty("name").GetString()!.StartsWith("zennerel-"));
         var logs = await JsonAsync(await admin.GetAsync("/portal/logs?search=node-p"));
         Assert.True(logs.GetProperty("total").GetInt32() > 0);
+        // Information lines carry no level property, and a level filter leaves them out.
+        var warnings = await JsonAsync(await admin.GetAsync("/portal/logs?level=Warning"));
+        Assert.All(warnings.GetProperty("entries").EnumerateArray(), e => Assert.Equal("Warning", e.GetProperty("@l").GetString()));
         var download = await admin.GetAsync("/portal/logs/download");
         using (var zip = new ZipArchive(await download.Content.ReadAsStreamAsync()))
             Assert.Contains(zip.Entries, e => e.Name.StartsWith("zennerel-"));
