@@ -48,9 +48,10 @@ public sealed class ReportsController : ControllerBase
         var skip = (Math.Max(1, page) - 1) * Math.Clamp(pageSize, 1, 100);
         var cutoff = DateTime.UtcNow.AddDays(Math.Clamp(withinDays, 1, 365));
         var grants = await _access.ListGrantsAsync(tenantId, null, null, "active", 1000, 0, ct);
-        var expiring = grants.Where(g => g.ExpiresAt <= cutoff && g.ExpiresAt > DateTime.UtcNow)
+        var matching = grants.Where(g => g.ExpiresAt <= cutoff && g.ExpiresAt > DateTime.UtcNow)
             .OrderBy(g => g.ExpiresAt)
-            .Skip(skip).Take(Math.Clamp(pageSize, 1, 100)).ToList();
+            .ToList();
+        var expiring = matching.Skip(skip).Take(Math.Clamp(pageSize, 1, 100)).ToList();
         return Ok(new
         {
             reportType = "expiring_grants",
@@ -59,7 +60,7 @@ public sealed class ReportsController : ControllerBase
             cutoffUtc = cutoff,
             page,
             pageSize,
-            totalCount = expiring.Count,
+            totalCount = matching.Count,
             items = expiring.Select(GrantSummary),
         });
     }
@@ -71,9 +72,10 @@ public sealed class ReportsController : ControllerBase
         var tenantId = TenantId();
         var skip = (Math.Max(1, page) - 1) * Math.Clamp(pageSize, 1, 100);
         var grants = await _access.ListGrantsAsync(tenantId, null, null, "active", 1000, 0, ct);
-        var overdue = grants.Where(g => g.ExpiresAt <= DateTime.UtcNow)
+        var matching = grants.Where(g => g.ExpiresAt <= DateTime.UtcNow)
             .OrderBy(g => g.ExpiresAt)
-            .Skip(skip).Take(Math.Clamp(pageSize, 1, 100)).ToList();
+            .ToList();
+        var overdue = matching.Skip(skip).Take(Math.Clamp(pageSize, 1, 100)).ToList();
         return Ok(new
         {
             reportType = "overdue_reviews",
@@ -81,7 +83,7 @@ public sealed class ReportsController : ControllerBase
             asOfUtc = DateTime.UtcNow,
             page,
             pageSize,
-            totalCount = overdue.Count,
+            totalCount = matching.Count,
             items = overdue.Select(GrantSummary),
         });
     }
