@@ -248,7 +248,7 @@ public sealed class BreakGlassAccountService
     // ── QR code data generation ───────────────────────────────────────────────
 
     public static string FormatQrCodeData(EmergencyCredentials creds)
-        => $"zennerel-emergency://{creds.NodeName}/{creds.RawPassword}/{creds.GeneratedAt:O}";
+        => $"zennerel-emergency://{creds.NodeName}/{Uri.EscapeDataString(creds.RawPassword)}/{creds.GeneratedAt:O}";
 
     // ── Helpers ───────────────────────────────────────────────────────────────
 
