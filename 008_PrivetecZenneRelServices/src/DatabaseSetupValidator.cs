@@ -40,7 +40,7 @@ public sealed class DatabaseSetupValidator : IModuleSetupValidator
         var host = doc.RootElement.TryGetProperty("host", out var h) ? h.GetString() : "";
         if (string.IsNullOrEmpty(host)) results.Add(new ValidationCheckResult { CheckName = "Host", Status = ValidationStatus.Fail, Detail = "Host not configured." });
         else results.Add(new ValidationCheckResult { CheckName = "Host", Status = ValidationStatus.Pass, Detail = host });
-        var adminUser = doc.RootElement.TryGetProperty("adminUser", out var u) ? u.GetString() : "";
+        var adminUser = doc.RootElement.TryGetProperty("adminUser", out var u) ? u.GetString() ?? "" : "";
         // The comparison ignores case, so "SA" and "Postgres" also draw the warning. The result is
         // only a Warning and does not block setup.
         if (adminUser.Equals("sa", StringComparison.OrdinalIgnoreCase) || adminUser.Equals("postgres", StringComparison.OrdinalIgnoreCase))
