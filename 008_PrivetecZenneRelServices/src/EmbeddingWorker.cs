@@ -1,3 +1,4 @@
+using System.Globalization;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Privetec.ZenneRel.Data.Entities.Tenant;
@@ -143,5 +144,5 @@ public sealed class EmbeddingWorker(
     /// G9 keeps enough digits to round-trip a float.
     /// </summary>
     private static string VectorToString(float[] vector)
-        => string.Join(',', vector.Select(v => v.ToString("G9")));
+        => string.Join(',', vector.Select(v => v.ToString("G9", CultureInfo.InvariantCulture)));
 }
