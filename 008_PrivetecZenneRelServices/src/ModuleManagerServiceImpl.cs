@@ -124,14 +124,22 @@ public sealed class ModuleManagerServiceImpl : ModuleManagerService.ModuleManage
             await _repo.CreateModuleAsync(row, tenantId, ct);
 
             // Start the module host for this tenant.
-            await _processRegistry.GetOrStartAsync(
-                tenantId: tenantId,
-                moduleId: manifest.ModuleId,
-                modulePath: moduleDir,
-                entryAssembly: manifest.EntryAssembly,
-                entryType: manifest.EntryType,
-                moduleHostExe: _moduleHostExe,
-                ct: ct);
+            try
+            {
+                await _processRegistry.GetOrStartAsync(
+                    tenantId: tenantId,
+                    moduleId: manifest.ModuleId,
+                    modulePath: moduleDir,
+                    entryAssembly: manifest.EntryAssembly,
+                    entryType: manifest.EntryType,
+                    moduleHostExe: _moduleHostExe,
+                    ct: ct);
+            }
+            catch
+            {
+                await _repo.SoftDeleteModuleAsync(manifest.ModuleId, tenantId, CancellationToken.None);
+                throw;
+            }
 
             await _auditWriter.WriteAuditAsync(
                 tenantId: tenantId,

@@ -71,6 +71,34 @@ public sealed class ModuleTests(MigratedDatabase db) : IClassFixture<MigratedDat
     }
 
     [Fact]
+    public async Task A_module_whose_host_fails_to_start_is_not_left_installed()
+    {
+        var dir = Directory.CreateTempSubdirectory("zennerel-modules-").FullName;
+        var configPath = Path.Combine(dir, "zennerel.config");
+        File.WriteAllText(configPath, "{"); // the module host can't load its config and answers an error
+        Environment.SetEnvironmentVariable("ZENNEREL_CONFIG_PATH", configPath);
+        var registry = new ModuleProcessRegistry(NullLogger<ModuleProcessRegistry>.Instance);
+        var modules = Modules(dir, registry);
+        var install = new InstallModuleRequest { Actor = Actor, RmodPackage = ByteString.CopyFrom(SampleRmod) };
+        var uninstall = new UninstallModuleRequest { Actor = Actor, ModuleId = ModuleId };
+        try
+        {
+            await modules.UninstallModule(uninstall, null!); // this class's other test may have installed it
+            Assert.Equal(ZenneRelStatus.InternalError, (await modules.InstallModule(install, null!)).Status);
+
+            File.WriteAllText(configPath, JsonSerializer.Serialize(new { database = new { globalConnectionString = db.ConnectionString, dbType = "postgresql" } }));
+            Assert.Equal(ZenneRelStatus.Ok, (await modules.InstallModule(install, null!)).Status);
+        }
+        finally
+        {
+            await modules.UninstallModule(uninstall, null!);
+            await registry.DisposeAsync();
+            Environment.SetEnvironmentVariable("ZENNEREL_CONFIG_PATH", null);
+            Directory.Delete(dir, recursive: true);
+        }
+    }
+
+    [Fact]
     public async Task Tampered_package_is_refused_at_install()
     {
         using var ms = new MemoryStream();
