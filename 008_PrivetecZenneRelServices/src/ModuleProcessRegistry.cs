@@ -10,6 +10,7 @@ namespace Privetec.ZenneRel.Services;
 public sealed class ModuleProcessRegistry : IAsyncDisposable
 {
     private readonly ConcurrentDictionary<string, ModuleHostProcess> _processes = new();
+    private readonly ConcurrentDictionary<string, SemaphoreSlim> _startLocks = new();
     private readonly ILogger<ModuleProcessRegistry> _logger;
 
     public ModuleProcessRegistry(ILogger<ModuleProcessRegistry> logger)
@@ -30,15 +31,31 @@ public sealed class ModuleProcessRegistry : IAsyncDisposable
     {
         string key = Key(tenantId, moduleId);
 
-        if (_processes.TryGetValue(key, out var existing) && existing.IsAlive)
-            return existing;
+        var gate = _startLocks.GetOrAdd(key, _ => new SemaphoreSlim(1, 1));
+        await gate.WaitAsync(ct);
+        try
+        {
+            if (_processes.TryGetValue(key, out var existing))
+            {
+                if (existing.IsAlive)
+                    return existing;
 
-        var process = new ModuleHostProcess(moduleId, modulePath, entryAssembly, entryType,
-            tenantId, moduleHostExe, _logger);
+                _processes.TryRemove(key, out _);
+                try { await existing.DisposeAsync(); }
+                catch (Exception ex) { _logger.LogWarning(ex, "Error disposing module process '{ModuleId}'.", existing.ModuleId); }
+            }
 
-        await process.StartAsync(ct);
-        _processes[key] = process;
-        return process;
+            var process = new ModuleHostProcess(moduleId, modulePath, entryAssembly, entryType,
+                tenantId, moduleHostExe, _logger);
+
+            await process.StartAsync(ct);
+            _processes[key] = process;
+            return process;
+        }
+        finally
+        {
+            gate.Release();
+        }
     }
 
     public ModuleHostProcess? Get(string tenantId, string moduleId) =>
