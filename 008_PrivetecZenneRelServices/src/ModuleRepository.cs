@@ -120,10 +120,10 @@ public sealed class ModuleRepository : IModuleRepository
     public async Task UpsertConfigAsync(ModConfiguration config, string tenantId, CancellationToken ct)
     {
         await using var db = await _factory.CreateDbContextForTenantAsync(tenantId, ct);
-        // The existing row is matched by module id only, so with several instances this overwrites
-        // an arbitrary one.
+        // The existing row is matched by module id and instance id, so each instance keeps its own
+        // row.
         var existing = await db.ModConfigurations
-            .FirstOrDefaultAsync(c => c.ModuleId == config.ModuleId, ct);
+            .FirstOrDefaultAsync(c => c.ModuleId == config.ModuleId && c.InstanceId == config.InstanceId, ct);
 
         if (existing == null)
         {
