@@ -81,9 +81,20 @@ public sealed class NotifDispatcher : INotifDispatcher
                 CreatedAt   = DateTime.UtcNow,
                 UpdatedAt   = DateTime.UtcNow,
             };
-            // Fire-and-forget: the caller never waits, and a failure in EnqueueAsync is not
-            // observed or logged here, so the alert can be lost.
-            _ = Task.Run(() => _outbox.EnqueueAsync(msg, tenantId, CancellationToken.None));
+            // Fire-and-forget: the caller never waits; a failure in EnqueueAsync is logged here.
+            _ = Task.Run(async () =>
+            {
+                try
+                {
+                    await _outbox.EnqueueAsync(msg, tenantId, CancellationToken.None);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex,
+                        "NotifDispatcher outbox enqueue failed alertType={AlertType} tenant={TenantId}.",
+                        alertType, tenantId);
+                }
+            });
             return;
         }
 
@@ -164,6 +175,8 @@ public sealed class NotifDispatcher : INotifDispatcher
 
             if (subscriptions.Count == 0) return;
 
+            int attempted = 0, delivered = 0;
+
             foreach (NotifSubscription sub in subscriptions)
             {
                 // Subscriptions whose channel was not loaded are skipped and leave no delivery log
@@ -174,6 +187,8 @@ public sealed class NotifDispatcher : INotifDispatcher
                 // later subscription.
                 var (success, detail) = await DeliverToChannelAsync(
                     sub.Channel, alertType, severity, subject, body, CancellationToken.None);
+                attempted++;
+                if (success) delivered++;
 
                 // Log every attempt (success and failure)
                 var log = new NotifDeliveryLog
@@ -201,6 +216,9 @@ public sealed class NotifDispatcher : INotifDispatcher
                         sub.ChannelId, alertType, detail);
                 }
             }
+
+            if (attempted > 0 && delivered == 0)
+                throw new InvalidOperationException("All notification channel deliveries failed.");
         }
         catch (Exception ex)
         {
@@ -208,6 +226,7 @@ public sealed class NotifDispatcher : INotifDispatcher
             _logger.LogError(ex,
                 "NotifDispatcher.DispatchAlertAsync unhandled exception alertType={AlertType} tenant={TenantId}.",
                 alertType, tenantId);
+            throw;
         }
     }
 

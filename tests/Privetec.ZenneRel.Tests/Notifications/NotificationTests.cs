@@ -217,14 +217,20 @@ public sealed class NotificationTests(MigratedDatabase db) : IClassFixture<Migra
             PayloadJson = JsonSerializer.Serialize(new SiemEvent { Action = "Login", TenantId = "default" }),
         };
         var bogus = new OutboxMessage { Id = Guid.NewGuid(), MessageType = "bogus", PayloadJson = "{}", Status = "pending", MaxRetries = 5 };
-        foreach (var m in new[] { revoke, siem, bogus }) await outbox.EnqueueAsync(m, "default", default);
+        await WebhookChannelAsync(Service(), "down-hook", DeadUrl, "node_down");
+        var alert = new OutboxMessage
+        {
+            Id = Guid.NewGuid(), MessageType = "send_notification", Status = "pending", MaxRetries = 2,
+            PayloadJson = JsonSerializer.Serialize(new OutboxProcessor.NotifPayload { AlertType = "node_down", Severity = "critical", Subject = "Node down" }),
+        };
+        foreach (var m in new[] { revoke, siem, bogus, alert }) await outbox.EnqueueAsync(m, "default", default);
 
-        // No access service is registered, and the only SIEM target is dead.
+        // No access service is registered, and the only SIEM target and the alert's only channel are dead.
         var processor = await StartProcessorAsync(new SiemForwarder(new SiemConfig { Endpoint = DeadUrl }, _http, NullLogger<SiemForwarder>.Instance));
         try
         {
             var deadline = DateTime.UtcNow.AddSeconds(20);
-            Guid[] ids = [revoke.Id, siem.Id, bogus.Id];
+            Guid[] ids = [revoke.Id, siem.Id, bogus.Id, alert.Id];
             while ((await OutboxAsync()).Any(m => ids.Contains(m.Id) && m.Status != "failed") && DateTime.UtcNow < deadline) await Task.Delay(250);
         }
         finally
@@ -237,6 +243,7 @@ public sealed class NotificationTests(MigratedDatabase db) : IClassFixture<Migra
         Assert.Equal(("failed", 2), (rows[siem.Id].Status, rows[siem.Id].RetryCount));
         Assert.StartsWith($"SIEM forwarding failed: http {DeadUrl}", rows[siem.Id].LastError);
         Assert.Equal(("failed", 1, "Unknown message type: bogus"), (rows[bogus.Id].Status, rows[bogus.Id].RetryCount, rows[bogus.Id].LastError));
+        Assert.Equal(("failed", 2, "All notification channel deliveries failed."), (rows[alert.Id].Status, rows[alert.Id].RetryCount, rows[alert.Id].LastError));
     }
 
     [Fact]
