@@ -267,7 +267,11 @@ public sealed class SessionRecordingServiceImpl
         // Delete the file from disk.
         if (File.Exists(recording.FilePath))
             try { File.Delete(recording.FilePath); }
-            catch (Exception ex) { _logger.LogWarning(ex, "Could not delete recording file {FilePath} during purge", recording.FilePath); }
+            catch (Exception ex)
+            {
+                _logger.LogWarning(ex, "Could not delete recording file {FilePath} during purge", recording.FilePath);
+                return new PurgeRecordingResponse { Status = ZenneRelStatus.InternalError };
+            }
 
         recording.Status = "purged";
         recording.PurgedAt = DateTime.UtcNow;
