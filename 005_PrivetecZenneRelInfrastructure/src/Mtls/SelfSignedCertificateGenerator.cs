@@ -130,8 +130,11 @@ public static class SelfSignedCertificateGenerator
                 // Leaf first, then CA, the order TLS peers expect when the file is sent as a
                 // chain.
                 File.WriteAllText(certPath, chainPem);
-                // The key is written as unencrypted PKCS#1 PEM; the file permissions below are its
-                // only protection on Unix.
+                // The key is written as unencrypted PKCS#1 PEM; the file permissions are its only
+                // protection on Unix, so they are narrowed before the key goes in.
+                File.WriteAllText(keyPath, string.Empty);
+                if (!OperatingSystem.IsWindows())
+                    File.SetUnixFileMode(keyPath, UnixFileMode.UserRead | UnixFileMode.UserWrite);
                 File.WriteAllText(keyPath, svcKey.ExportRSAPrivateKeyPem());
 
                 // On Unix, set restrictive file permissions
