@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace Privetec.ZenneRel.Packaging;
 
-/// <summary>Creates a valid <c>.rppkg</c> package containing a Phase 0 stub component.</summary>
+/// <summary>Creates a valid <c>.rppkg</c> package containing a stub component.</summary>
 public sealed class PackageBuilder
 {
     private static readonly JsonSerializerOptions _jsonOptions = new() { WriteIndented = true };
@@ -28,7 +28,7 @@ public sealed class PackageBuilder
         var filename = $"{options.PackageName}-{options.Version}.rppkg";
         var outputPath = Path.Combine(options.OutputDirectory, filename);
 
-        // Stub component binary — real builds produce actual DLLs in Phase 3+.
+        // Stub component binary — real builds produce actual DLLs.
         var stubFilename = $"{options.PackageName}-{options.Version}.stub";
         var stubContent = Encoding.UTF8.GetBytes(
             $"ZENNEREL Phase 0 stub component: {options.PackageName} v{options.Version}\n" +
@@ -70,7 +70,7 @@ public sealed class PackageBuilder
             await JsonSerializer.SerializeAsync(manifestStream, manifest, _jsonOptions, ct);
         }
 
-        // 2. signature.sig — empty placeholder for Phase 0.
+        // 2. signature.sig — empty placeholder.
         _ = archive.CreateEntry("signature.sig", CompressionLevel.NoCompression);
 
         // 3. components/<stub>

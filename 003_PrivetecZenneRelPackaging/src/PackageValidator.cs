@@ -117,7 +117,7 @@ public sealed class PackageValidator
                         $"Computed: {actualChecksum}");
             }
 
-            // --- Verify signature.sig entry is present (may be empty for Phase 0) ---
+            // --- Verify signature.sig entry is present (may be empty) ---
             if (archive.GetEntry("signature.sig") is null)
                 failures.Add("Package is missing required entry: signature.sig (may be empty in Phase 0).");
         }

@@ -5,7 +5,7 @@ using Privetec.ZenneRel.Data.Entities.Tenant;
 namespace Privetec.ZenneRel.Services;
 
 /// <summary>
-/// Phase 7B: Per-tenant RAG repository.
+/// Per-tenant RAG repository.
 /// Handles document ingestion, embedding storage, and text search over embedding chunks.
 /// </summary>
 public sealed class RagRepository : IRagRepository

@@ -5,7 +5,7 @@ using Privetec.ZenneRel.Data.Entities.Tenant;
 namespace Privetec.ZenneRel.Services;
 
 /// <summary>
-/// Phase 4C: EF-backed REST-profile resource repository (per-tenant).
+/// EF-backed REST-profile resource repository (per-tenant).
 /// </summary>
 public sealed class ResourceRepository : IResourceRepository
 {
@@ -76,7 +76,7 @@ public sealed class ResourceRepository : IResourceRepository
         return true;
     }
 
-    // ── Phase 7D: RCM retirement support ─────────────────────────────────────
+    // ── RCM retirement support ───────────────────────────────────────────────
 
     public async Task<IReadOnlyList<ResResource>> ListResourcesByAdminAsync(Guid adminUserId, string tenantId, int pageSize,
         int offset, CancellationToken ct)

@@ -138,7 +138,7 @@ public sealed class VaultController : ControllerBase
         if (entry == null || dek == null)
             return NotFound(ApiError.From("not_found", $"Service account '{role}' is not configured."));
 
-        // Phase 1 stub — live verification is not implemented.
+        // Stub — live verification is not implemented.
         _logger.LogInformation("Service account '{Role}' verification requested (Phase 1 stub).", role);
         return Ok(new VerifyServiceAccountResponse
         {
