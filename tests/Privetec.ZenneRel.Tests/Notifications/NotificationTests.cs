@@ -196,6 +196,9 @@ public sealed class NotificationTests(MigratedDatabase db) : IClassFixture<Migra
             var billing = Json((await ReceivedAsync("/hooks/billing")).Single());
             Assert.Equal("MSP billing event: tenant_provisioned", billing.GetProperty("subject").GetString());
             Assert.Contains("tenant_code=acme", billing.GetProperty("body").GetString());
+            // The last message delivered may still be being marked done.
+            var deadline = DateTime.UtcNow.AddSeconds(20);
+            while ((await OutboxAsync()).Any(m => m.CreatedAt >= since && m.Status != "completed") && DateTime.UtcNow < deadline) await Task.Delay(250);
         }
         finally
         {
