@@ -78,13 +78,13 @@ public sealed class ModuleTestHarness
         }
 
         // ── Test 4: Health check ──────────────────────────────────
-        report.Results.AddRange(new[] { await TestHealthCheckAsync(module, ct) });
+        report.Results.Add(await TestHealthCheckAsync(module, ct));
 
         // ── Test 5: Grant/Revoke cycle ────────────────────────────
         report.Results.AddRange(await TestGrantRevokeCycleAsync(module, ct));
 
         // ── Test 6: Shutdown ──────────────────────────────────────
-        report.Results.AddRange(new[] { await TestShutdownAsync(module, ct) });
+        report.Results.Add(await TestShutdownAsync(module, ct));
 
         // ── Test 7: Setup validator (optional) ────────────────────
         report.Results.Add(CheckSetupValidator(assemblyPath));
