@@ -137,7 +137,7 @@ public sealed class PortalBffController : ControllerBase
             displayName = user.DisplayName,
             email = user.Email,
             tenantId,
-            roles = User.FindAll("http://schemas.microsoft.com/ws/2008/06/identity/claims/role").Select(c => c.Value),
+            roles = User.FindAll(ClaimTypes.Role).Select(c => c.Value),
             mfaVerified = User.FindFirstValue("mfa") == "true",
         });
     }
