@@ -26,9 +26,9 @@ if (args.Length == 0)
         {
             case "1":
             {
-                var credNames = await svc.ListDownloadCredentialsAsync();
-                Console.WriteLine($"  {credNames.Length} credential(s):");
-                foreach (var cred in credNames)
+                var credentials = await svc.ListDownloadCredentialsAsync();
+                Console.WriteLine($"  {credentials.Length} credential(s):");
+                foreach (var cred in credentials)
                     Console.WriteLine($"    {cred.Username,-25} created {cred.CreatedAt:yyyy-MM-dd}");
                 break;
             }
@@ -81,8 +81,8 @@ else
     {
         case "list":
         {
-            var credNames = await svc.ListDownloadCredentialsAsync();
-            foreach (var cred in credNames)
+            var credentials = await svc.ListDownloadCredentialsAsync();
+            foreach (var cred in credentials)
                 Console.WriteLine($"{cred.Username}\t{cred.CreatedAt:yyyy-MM-dd}");
             break;
         }
