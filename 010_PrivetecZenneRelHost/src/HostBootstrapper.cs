@@ -374,7 +374,7 @@ public static class HostBootstrapper
     VALUES ('default', 'Default Tenant', NULL, NULL, 'active', GETUTCDATE(), GETUTCDATE())", ct);
 
                 // Seed admin user
-                var rows = await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM pam_users WHERE username = {0} AND deleted_at IS NULL)
+                await db.Database.ExecuteSqlRawAsync(@"    IF NOT EXISTS (SELECT 1 FROM pam_users WHERE username = {0} AND deleted_at IS NULL)
     INSERT INTO pam_users (id, username, display_name, email, password_hash,
         account_source, is_active, created_at, updated_at)
     VALUES (NEWID(), {0}, {1}, {2}, {3}, 'local', 1, GETUTCDATE(), GETUTCDATE())",

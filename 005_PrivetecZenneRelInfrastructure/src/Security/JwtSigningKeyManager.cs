@@ -257,8 +257,7 @@ public sealed class JwtSigningKeyManager : IJwtSigningKeyManager
 		// it.
 		var rsa = RSA.Create();
 		rsa.ImportPkcs8PrivateKey(pkcs8Bytes, out _);
-		var key = new RsaSecurityKey(rsa) { KeyId = ComputeKeyId(pkcs8Bytes) };
-		return key;
+		return new RsaSecurityKey(rsa) { KeyId = ComputeKeyId(pkcs8Bytes) };
 	}
 
 	private void EnsureKeyDirectory()
