@@ -5,7 +5,7 @@ using Privetec.ZenneRel.V1;
 
 namespace Privetec.ZenneRel.Tests.Contracts;
 
-/// <summary>The gRPC contracts that Grpc.Tools generates from 007's proto/ files, joined to the types src/ defines.</summary>
+/// <summary>The gRPC contracts that Grpc.Tools generates from the V1 library's proto/ files, joined to the types its *.cs files define.</summary>
 public sealed class ContractTests
 {
     [Fact]
