@@ -11,7 +11,7 @@ namespace Privetec.ZenneRel.Services;
 /// <summary>
 /// Short-lived, single-use pre-authentication tokens issued after a successful
 /// password when MFA is still required. Tokens are bound to the originating
-/// tenant + IP and live in the database-backed distributed cache (ADR 012) so
+/// tenant + IP and live in the database-backed distributed cache so
 /// they survive API restarts and mobile lock/unlock.
 /// </summary>
 public sealed class PreAuthStore(

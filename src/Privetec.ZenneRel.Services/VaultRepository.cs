@@ -6,7 +6,7 @@ using Privetec.ZenneRel.Data;
 using Privetec.ZenneRel.Data.Entities.Tenant;
 
 /// <summary>
-/// Features 002.6 + 002.7 + 004.1 + 004.3 — Data-access layer for the Vault.
+/// Data-access layer for the Vault.
 /// Each method creates a fresh TenantDbContext.
 /// </summary>
 public sealed class VaultRepository : IVaultRepository
@@ -223,7 +223,7 @@ public sealed class VaultRepository : IVaultRepository
         }
     }
 
-    // ── Service accounts (004.1 + 004.3) ─────────────────────────────────────
+    // ── Service accounts ─────────────────────────────────────────────────────
 
     public async Task<(VaultEntry? Entry, VaultDekStore? Dek, VaultServiceAccount? ServiceAccount)> GetServiceAccountByRoleAsync(
         string            accountRole,

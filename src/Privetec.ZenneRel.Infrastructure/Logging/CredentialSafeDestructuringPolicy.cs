@@ -5,7 +5,7 @@ namespace Privetec.ZenneRel.Infrastructure.Logging;
 
 /// <summary>
 /// Serilog destructuring policy that helps redact log event properties whose names match
-/// known sensitive patterns (FR-005, DR-010).
+/// known sensitive patterns.
 /// </summary>
 public sealed class CredentialSafeDestructuringPolicy : IDestructuringPolicy
 {
