@@ -143,14 +143,7 @@ public sealed class ComplianceController : ControllerBase
 
     private async Task AddAccessReviewAsync(ZipArchive archive, string tenantId, CancellationToken ct)
     {
-        var grants = (await _access.GetActiveGrantsAsync(tenantId, 1000, 0, ct)).ToList();
-        var grantPage = grants.Count;
-        while (grantPage == 1000)
-        {
-            var next = await _access.GetActiveGrantsAsync(tenantId, 1000, grants.Count, ct);
-            grants.AddRange(next);
-            grantPage = next.Count;
-        }
+        var grants = await AllPagesAsync(offset => _access.GetActiveGrantsAsync(tenantId, 1000, offset, ct));
         AddJsonEntry(archive, "02_access_review.json", new
         {
             Title = "Access Review",
@@ -161,14 +154,7 @@ public sealed class ComplianceController : ControllerBase
 
     private async Task AddCredentialAuditAsync(ZipArchive archive, string tenantId, CancellationToken ct)
     {
-        var entries = (await _vault.GetAllEntriesAsync(tenantId, 1000, 0, ct)).ToList();
-        var entryPage = entries.Count;
-        while (entryPage == 1000)
-        {
-            var next = await _vault.GetAllEntriesAsync(tenantId, 1000, entries.Count, ct);
-            entries.AddRange(next);
-            entryPage = next.Count;
-        }
+        var entries = await AllPagesAsync(offset => _vault.GetAllEntriesAsync(tenantId, 1000, offset, ct));
         AddJsonEntry(archive, "03_credential_audit.json", new
         {
             Title = "Credential Rotation Audit",
@@ -183,6 +169,19 @@ public sealed class ComplianceController : ControllerBase
                 e.RotationFailureCount
             })
         });
+    }
+
+    /// <summary>Reads a listing 1000 rows a page until a page comes back short.</summary>
+    private static async Task<List<T>> AllPagesAsync<T>(Func<int, Task<IReadOnlyList<T>>> page)
+    {
+        var all = new List<T>();
+        IReadOnlyList<T> next;
+        do
+        {
+            next = await page(all.Count);
+            all.AddRange(next);
+        } while (next.Count == 1000);
+        return all;
     }
 
     private static void AddSessionRecordingSummary(ZipArchive archive)
