@@ -140,9 +140,8 @@ public static class SelfSignedCertificateGenerator
                 // On Unix, set restrictive file permissions
                 if (!OperatingSystem.IsWindows())
                 {
-                    // Key is owner read/write only (0600); the certificate is public material and
-                    // gets 0644.
-                    File.SetUnixFileMode(keyPath, UnixFileMode.UserRead | UnixFileMode.UserWrite);
+                    // Key is owner read/write only (0600, set above); the certificate is public
+                    // material and gets 0644.
                     File.SetUnixFileMode(certPath, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.GroupRead | UnixFileMode.OtherRead);
                 }
             }
