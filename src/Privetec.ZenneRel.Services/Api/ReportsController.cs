@@ -100,6 +100,10 @@ public sealed class ReportsController : ControllerBase
                 userId = me;
         }
         if (userId is null) return BadRequest(ApiError.From("invalid_request", "userId query parameter is required."));
+        // Another user's access is for the administrators and reviewers alone.
+        if (!(Guid.TryParse(User.FindFirstValue("sub") ?? User.FindFirstValue(ClaimTypes.NameIdentifier), out var caller) && caller == userId)
+            && !User.IsInRole("pam_admin") && !User.IsInRole("audit_reviewer"))
+            return Forbid();
 
         var skip = (Math.Max(1, page) - 1) * Math.Clamp(pageSize, 1, 100);
         var grants = await _access.ListGrantsAsync(tenantId, userId, null, status,

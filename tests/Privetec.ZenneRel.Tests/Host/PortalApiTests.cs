@@ -66,6 +66,12 @@ public sealed class PortalApiTests(RunningServer server) : IClassFixture<Running
             var body = await JsonAsync(await admin.GetAsync($"/api/v1/reports/{report}"));
             Assert.Equal(report.Replace('-', '_'), body.GetProperty("reportType").GetString());
         }
+
+        // A user without a role reads their own access, not another user's.
+        using var bob = await server.LoginAsync("bob", RunningServer.BobPassword);
+        Assert.Equal(HttpStatusCode.OK, (await bob.GetAsync("/api/v1/reports/user-access")).StatusCode);
+        var adminId = (await JsonAsync(await admin.GetAsync("/portal/me"))).GetProperty("id").GetString();
+        Assert.Equal(HttpStatusCode.Forbidden, (await bob.GetAsync($"/api/v1/reports/user-access?userId={adminId}")).StatusCode);
     }
 
     [Fact]
