@@ -35,6 +35,7 @@ public sealed class GrantsController : ControllerBase
         var req = new ListGrantsRequest
         {
             Actor = BuildActor(),
+            FilterStatus = Enum.TryParse<GrantStatus>(status, ignoreCase: true, out var filter) && Enum.IsDefined(filter) ? filter : GrantStatus.Unspecified,
             Page = new PageRequest { PageSize = Math.Clamp(pageSize, 1, 100), PageToken = page > 1 ? ((page - 1) * Math.Clamp(pageSize, 1, 100)).ToString() : string.Empty }
         };
         var response = await _access.ListGrants(req, null!);

@@ -61,7 +61,8 @@ public sealed class RequestsController : ControllerBase
         var result = await _workflow.ListRequests(new ListRequestsRequest
         {
             Actor = BuildActor(),
-            Page = new PageRequest { PageSize = Math.Clamp(pageSize, 1, 100), PageToken = page > 1 ? ((page - 1) * pageSize).ToString() : string.Empty }
+            FilterStatus = Enum.TryParse<RequestStatus>(status, ignoreCase: true, out var filter) && Enum.IsDefined(filter) ? filter : RequestStatus.Unspecified,
+            Page = new PageRequest { PageSize = Math.Clamp(pageSize, 1, 100), PageToken = page > 1 ? ((page - 1) * Math.Clamp(pageSize, 1, 100)).ToString() : string.Empty }
         }, null!);
 
         return Ok(result.Requests);

@@ -2,6 +2,8 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using Privetec.ZenneRel.Data.Entities.Tenant;
+using Privetec.ZenneRel.Services;
 
 namespace Privetec.ZenneRel.Tests.Host;
 
@@ -72,6 +74,31 @@ public sealed class PortalApiTests(RunningServer server) : IClassFixture<Running
         Assert.Equal(HttpStatusCode.OK, (await bob.GetAsync("/api/v1/reports/user-access")).StatusCode);
         var adminId = (await JsonAsync(await admin.GetAsync("/portal/me"))).GetProperty("id").GetString();
         Assert.Equal(HttpStatusCode.Forbidden, (await bob.GetAsync($"/api/v1/reports/user-access?userId={adminId}")).StatusCode);
+    }
+
+    [Fact]
+    public async Task Requests_and_grants_are_listed_by_status()
+    {
+        using var admin = await server.LoginAsync("admin", RunningServer.AdminPassword);
+        var resourceId = (await JsonAsync(await admin.PostAsJsonAsync("/api/v1/resources", new
+        {
+            displayName = "db03", resourceType = "database", moduleId = "sample.recording", connectionTarget = "db03:5432", criticalityTier = 2,
+        }), HttpStatusCode.Created)).GetProperty("resourceId").GetString()!;
+        using var bob = await server.LoginAsync("bob", RunningServer.BobPassword);
+        var requestId = (await JsonAsync(await bob.PostAsJsonAsync("/api/v1/requests", new
+        {
+            items = new[] { new { resourceId, durationMinutes = 30 } }, justification = "listing",
+        }), HttpStatusCode.Created)).GetProperty("requestId").GetString();
+        var bobId = Guid.Parse((await JsonAsync(await bob.GetAsync("/portal/me"))).GetProperty("id").GetString()!);
+        var grant = new AccessGrant { Id = Guid.NewGuid(), RequestItemId = Guid.NewGuid(), UserId = bobId, ResourceId = Guid.Parse(resourceId), Status = "revoked", ExpiresAt = DateTime.UtcNow };
+        await new AccessRepository(server.Db.Tenant).CreateGrantAsync(grant, "default", default);
+
+        async Task<IEnumerable<string?>> Listed(string path, string idName) =>
+            (await JsonAsync(await admin.GetAsync(path))).EnumerateArray().Select(e => e.GetProperty(idName).GetString());
+        Assert.Contains(requestId, await Listed("/api/v1/requests?status=pending", "requestId"));
+        Assert.DoesNotContain(requestId, await Listed("/api/v1/requests?status=cancelled", "requestId"));
+        Assert.Contains(grant.Id.ToString(), await Listed("/api/v1/grants?status=revoked", "grantId"));
+        Assert.DoesNotContain(grant.Id.ToString(), await Listed("/api/v1/grants?status=active", "grantId"));
     }
 
     [Fact]
