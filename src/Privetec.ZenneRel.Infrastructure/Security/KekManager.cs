@@ -118,14 +118,15 @@ public sealed class KekManager : IKekManager
 		_logger.LogInformation(
 			"KekManager: rotating KEK for tenant {TenantId}.", tenantId);
 
-		// The new key is saved before taking the lock, so two concurrent rotations can leave the
-		// store and cache holding different keys.
+		// The new key is saved under the lock, so concurrent rotations leave the store and cache
+		// holding the same key.
 		var newKek = RandomNumberGenerator.GetBytes(KekSizeBytes);
-		await _backend.SaveAsync(tenantId, newKek.ToArray(), ct);
 
 		await _cacheLock.WaitAsync(ct);
 		try
 		{
+			await _backend.SaveAsync(tenantId, newKek.ToArray(), ct);
+
 			// Zero the old pinned KEK before replacing it.
 			if (_cache.TryGetValue(tenantId, out var old))
 				CryptographicOperations.ZeroMemory(old);

@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Microsoft.IdentityModel.Tokens;
 using Privetec.ZenneRel.Infrastructure.Security;
+using Privetec.ZenneRel.Infrastructure.Security.Backends;
 
 namespace Privetec.ZenneRel.Tests.Infrastructure;
 
@@ -120,5 +121,28 @@ public sealed class SecurityTests
 
         await second.DeleteKekAsync(tenant);
         await Assert.ThrowsAsync<KekNotFoundException>(() => KekManager.Create(NullLogger<KekManager>.Instance).GetKekAsync(tenant));
+    }
+
+    [Fact]
+    public async Task Concurrent_KEK_rotations_leave_the_store_and_the_cache_with_the_same_key()
+    {
+        // The first rotation's save is stored at once but returns late, so the second one's save lands after it.
+        var backend = new SlowFirstSaveBackend();
+        var manager = new KekManager(backend, NullLogger<KekManager>.Instance);
+        await Task.WhenAll(manager.RotateKekAsync("t1"), manager.RotateKekAsync("t1"));
+        Assert.Equal(backend.Stored, await manager.GetKekAsync("t1"));
+    }
+
+    private sealed class SlowFirstSaveBackend : IKekKeyStoreBackend
+    {
+        private int _saves;
+        public byte[]? Stored { get; private set; }
+        public Task<byte[]?> TryLoadAsync(string tenantId, CancellationToken ct) => Task.FromResult(Stored?.ToArray());
+        public async Task SaveAsync(string tenantId, byte[] rawKekBytes, CancellationToken ct)
+        {
+            Stored = rawKekBytes;
+            if (Interlocked.Increment(ref _saves) == 1) await Task.Delay(200, ct);
+        }
+        public Task DeleteAsync(string tenantId, CancellationToken ct) => Task.CompletedTask;
     }
 }
