@@ -214,7 +214,11 @@ public sealed class DiagnosticEngine
             if (!Directory.Exists(path))
                 return DiagnosticCheck.Warning(name, $"Directory not found: {path}. Will be created on first use.");
 
-            var drive = new DriveInfo(Path.GetPathRoot(path) ?? path);
+            // The mount that holds the path is the one with the longest root that the path lies under.
+            var fullPath = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var drive = DriveInfo.GetDrives()
+                .Where(d => fullPath.StartsWith(d.Name.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                .MaxBy(d => d.Name.Length) ?? new DriveInfo(Path.GetPathRoot(path) ?? path);
             // Whole gigabytes, rounded down: 9.9 GB free becomes 9, which is a warning; 0.8 GB
             // becomes 0, which is a failure. Pass needs 10 or more.
             var freeGb = drive.AvailableFreeSpace / (1024 * 1024 * 1024);

@@ -28,4 +28,16 @@ public sealed class DiagnosticEngineTests
         Assert.Equal("FAIL", report.OverallStatus);
         Assert.Equal(report.Checks.Count(c => c.Status == DiagnosticStatus.Fail), report.FailedChecks);
     }
+
+    [Fact]
+    public async Task Storage_free_space_is_read_on_the_mount_that_holds_the_directory()
+    {
+        // /dev/shm is a filesystem of its own, mounted beside the root one.
+        var config = new ZenneRelConfig();
+        config.Recordings.StorageBasePath = "/dev/shm";
+        var report = await new DiagnosticEngine(config, NullLogger<DiagnosticEngine>.Instance).RunFullDiagnosticAsync(default);
+
+        var freeGb = new DriveInfo("/dev/shm").AvailableFreeSpace / (1024 * 1024 * 1024);
+        Assert.Matches($@"\D{freeGb} GB free", report.Checks.Single(c => c.Name == "Recording storage").Detail);
+    }
 }
