@@ -34,8 +34,6 @@ public sealed class GrantExpiryNotificationService(
         {
             try
             {
-                // Only the delay is guarded; an exception from the tenant list or a tenant check
-                // is not caught here and ends the service.
                 await Task.Delay(CheckInterval, stoppingToken);
             }
             catch (OperationCanceledException)
@@ -45,10 +43,19 @@ public sealed class GrantExpiryNotificationService(
 
             if (!election.IsLeader) continue;
 
-            var tenantIds = await tenants.GetActiveTenantIdsAsync(stoppingToken);
-            foreach (var tenantId in tenantIds)
+            // A failed pass is logged and the next interval tries again.
+            try
             {
-                await CheckExpiringGrantsAsync(tenantId, stoppingToken);
+                var tenantIds = await tenants.GetActiveTenantIdsAsync(stoppingToken);
+                foreach (var tenantId in tenantIds)
+                {
+                    await CheckExpiringGrantsAsync(tenantId, stoppingToken);
+                }
+            }
+            catch (OperationCanceledException) when (stoppingToken.IsCancellationRequested) { break; }
+            catch (Exception ex)
+            {
+                logger.LogError(ex, "Grant expiry check failed.");
             }
         }
     }
